@@ -1,0 +1,56 @@
+using System;
+using Bang.GameLogic.Roles;
+using UnityEngine;
+
+namespace Bang.Client.SpriteManagers
+{
+    internal class RoleSpriteManager : MonoBehaviour
+    {
+        public static RoleSpriteManager? Singleton { get; private set; }
+        
+        [SerializeField] private Sprite bandit;
+        [SerializeField] private Sprite renegade;
+        [SerializeField] private Sprite sheriff;
+        [SerializeField] private Sprite vice;
+        [SerializeField] private Sprite backside;
+        
+        
+        
+        /// <summary>
+        /// Hidden shows the role card's back. Any other role not listed throws ArgumentException.
+        /// </summary>
+        public Sprite GetSprite(RoleType role)
+        {
+            return role switch
+            {
+                RoleType.Bandit => bandit,
+                RoleType.Renegade => renegade,
+                RoleType.Sheriff => sheriff,
+                RoleType.Vice => vice,
+                RoleType.Hidden => backside,
+                _ => throw new ArgumentException($"Given RoleType is not supported: {role}")
+            };
+        }
+
+
+        /// <summary>
+        /// A duplicate removes only its component and leaves the existing singleton in place.
+        /// </summary>
+        private void Awake()
+        {
+            if (Singleton != null && Singleton != this)
+            {
+                Destroy(this);
+                return;
+            }
+
+            Singleton = this;
+        }
+
+        private void OnDestroy()
+        {
+            Singleton = null;
+        }
+
+    }
+}
