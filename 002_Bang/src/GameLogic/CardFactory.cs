@@ -147,58 +147,58 @@ namespace Bang.GameLogic
 
             #region Dynamites
 
-            new DynamiteCard(CardSuit.Hearts, CardValue._2, gameField),
+            new DynamiteCard(CardSuit.Hearts, CardValue.Two, gameField),
 
             #endregion
 
             #region Jails
 
             new JailCard(CardSuit.Spades, CardValue.Jack, gameField),
-            new JailCard(CardSuit.Hearts, CardValue._4, gameField),
-            new JailCard(CardSuit.Spades, CardValue._10, gameField),
+            new JailCard(CardSuit.Hearts, CardValue.Four, gameField),
+            new JailCard(CardSuit.Spades, CardValue.Ten, gameField),
 
             #endregion
 
             #region HorsesAndWeapons
 
-            new MustangCard(CardSuit.Hearts, CardValue._8, gameField),
-            new MustangCard(CardSuit.Hearts, CardValue._9, gameField),
+            new MustangCard(CardSuit.Hearts, CardValue.Eight, gameField),
+            new MustangCard(CardSuit.Hearts, CardValue.Nine, gameField),
             new RemingtonCard(CardSuit.Clubs, CardValue.King, gameField),
             new CarabineCard(CardSuit.Clubs, CardValue.Ace, gameField),
             new SchofieldCard(CardSuit.Clubs, CardValue.Jack, gameField),
             new SchofieldCard(CardSuit.Clubs, CardValue.Queen, gameField),
             new SchofieldCard(CardSuit.Spades, CardValue.King, gameField),
             new AppaloosaCard(CardSuit.Spades, CardValue.Ace, gameField),
-            new VolcanicCard(CardSuit.Spades, CardValue._10, gameField),
-            new VolcanicCard(CardSuit.Clubs, CardValue._10, gameField),
-            new WinchesterCard(CardSuit.Spades, CardValue._8, gameField),
+            new VolcanicCard(CardSuit.Spades, CardValue.Ten, gameField),
+            new VolcanicCard(CardSuit.Clubs, CardValue.Ten, gameField),
+            new WinchesterCard(CardSuit.Spades, CardValue.Eight, gameField),
 
             #endregion
 
             #region Bangs
 
             new BangCard(CardSuit.Spades, CardValue.Ace, gameField),
-            new BangCard(CardSuit.Diamonds, CardValue._2, gameField),
-            new BangCard(CardSuit.Diamonds, CardValue._3, gameField),
-            new BangCard(CardSuit.Diamonds, CardValue._4, gameField),
-            new BangCard(CardSuit.Diamonds, CardValue._5, gameField),
-            new BangCard(CardSuit.Diamonds, CardValue._6, gameField),
-            new BangCard(CardSuit.Diamonds, CardValue._7, gameField),
-            new BangCard(CardSuit.Diamonds, CardValue._8, gameField),
-            new BangCard(CardSuit.Diamonds, CardValue._9, gameField),
-            new BangCard(CardSuit.Diamonds, CardValue._10, gameField),
+            new BangCard(CardSuit.Diamonds, CardValue.Two, gameField),
+            new BangCard(CardSuit.Diamonds, CardValue.Three, gameField),
+            new BangCard(CardSuit.Diamonds, CardValue.Four, gameField),
+            new BangCard(CardSuit.Diamonds, CardValue.Five, gameField),
+            new BangCard(CardSuit.Diamonds, CardValue.Six, gameField),
+            new BangCard(CardSuit.Diamonds, CardValue.Seven, gameField),
+            new BangCard(CardSuit.Diamonds, CardValue.Eight, gameField),
+            new BangCard(CardSuit.Diamonds, CardValue.Nine, gameField),
+            new BangCard(CardSuit.Diamonds, CardValue.Ten, gameField),
             new BangCard(CardSuit.Diamonds, CardValue.Jack, gameField),
             new BangCard(CardSuit.Diamonds, CardValue.Queen, gameField),
             new BangCard(CardSuit.Diamonds, CardValue.King, gameField),
             new BangCard(CardSuit.Diamonds, CardValue.Ace, gameField),
-            new BangCard(CardSuit.Clubs, CardValue._2, gameField),
-            new BangCard(CardSuit.Clubs, CardValue._3, gameField),
-            new BangCard(CardSuit.Clubs, CardValue._4, gameField),
-            new BangCard(CardSuit.Clubs, CardValue._5, gameField),
-            new BangCard(CardSuit.Clubs, CardValue._6, gameField),
-            new BangCard(CardSuit.Clubs, CardValue._7, gameField),
-            new BangCard(CardSuit.Clubs, CardValue._8, gameField),
-            new BangCard(CardSuit.Clubs, CardValue._9, gameField),
+            new BangCard(CardSuit.Clubs, CardValue.Two, gameField),
+            new BangCard(CardSuit.Clubs, CardValue.Three, gameField),
+            new BangCard(CardSuit.Clubs, CardValue.Four, gameField),
+            new BangCard(CardSuit.Clubs, CardValue.Five, gameField),
+            new BangCard(CardSuit.Clubs, CardValue.Six, gameField),
+            new BangCard(CardSuit.Clubs, CardValue.Seven, gameField),
+            new BangCard(CardSuit.Clubs, CardValue.Eight, gameField),
+            new BangCard(CardSuit.Clubs, CardValue.Nine, gameField),
             new BangCard(CardSuit.Hearts, CardValue.Queen, gameField),
             new BangCard(CardSuit.Hearts, CardValue.King, gameField),
             new BangCard(CardSuit.Hearts, CardValue.Ace, gameField),
@@ -207,11 +207,11 @@ namespace Bang.GameLogic
 
             #region Beers
 
-            new BeerCard(CardSuit.Hearts, CardValue._6, gameField),
-            new BeerCard(CardSuit.Hearts, CardValue._7, gameField),
-            new BeerCard(CardSuit.Hearts, CardValue._8, gameField),
-            new BeerCard(CardSuit.Hearts, CardValue._9, gameField),
-            new BeerCard(CardSuit.Hearts, CardValue._10, gameField),
+            new BeerCard(CardSuit.Hearts, CardValue.Six, gameField),
+            new BeerCard(CardSuit.Hearts, CardValue.Seven, gameField),
+            new BeerCard(CardSuit.Hearts, CardValue.Eight, gameField),
+            new BeerCard(CardSuit.Hearts, CardValue.Nine, gameField),
+            new BeerCard(CardSuit.Hearts, CardValue.Ten, gameField),
             new BeerCard(CardSuit.Hearts, CardValue.Jack, gameField),
 
             #endregion
@@ -219,14 +219,14 @@ namespace Bang.GameLogic
             #region BasicBrowns
 
             new CatBalouCard(CardSuit.Hearts, CardValue.King, gameField),
-            new CatBalouCard(CardSuit.Diamonds, CardValue._9, gameField),
-            new CatBalouCard(CardSuit.Diamonds, CardValue._10, gameField),
+            new CatBalouCard(CardSuit.Diamonds, CardValue.Nine, gameField),
+            new CatBalouCard(CardSuit.Diamonds, CardValue.Ten, gameField),
             new CatBalouCard(CardSuit.Diamonds, CardValue.Jack, gameField),
             new DuelCard(CardSuit.Diamonds, CardValue.Queen, gameField),
             new DuelCard(CardSuit.Spades, CardValue.Jack, gameField),
-            new DuelCard(CardSuit.Clubs, CardValue._8, gameField),
-            new GatlingCard(CardSuit.Hearts, CardValue._10, gameField),
-            new GeneralStoreCard(CardSuit.Clubs, CardValue._9, gameField),
+            new DuelCard(CardSuit.Clubs, CardValue.Eight, gameField),
+            new GatlingCard(CardSuit.Hearts, CardValue.Ten, gameField),
+            new GeneralStoreCard(CardSuit.Clubs, CardValue.Nine, gameField),
             new GeneralStoreCard(CardSuit.Spades, CardValue.Queen, gameField),
             new IndiansCard(CardSuit.Diamonds, CardValue.King, gameField),
             new IndiansCard(CardSuit.Diamonds, CardValue.Ace, gameField),
@@ -235,18 +235,18 @@ namespace Bang.GameLogic
 
             #region Misseds
 
-            new MissedCard(CardSuit.Clubs, CardValue._10, gameField),
+            new MissedCard(CardSuit.Clubs, CardValue.Ten, gameField),
             new MissedCard(CardSuit.Clubs, CardValue.Jack, gameField),
             new MissedCard(CardSuit.Clubs, CardValue.Queen, gameField),
             new MissedCard(CardSuit.Clubs, CardValue.King, gameField),
             new MissedCard(CardSuit.Clubs, CardValue.Ace, gameField),
-            new MissedCard(CardSuit.Spades, CardValue._2, gameField),
-            new MissedCard(CardSuit.Spades, CardValue._3, gameField),
-            new MissedCard(CardSuit.Spades, CardValue._4, gameField),
-            new MissedCard(CardSuit.Spades, CardValue._5, gameField),
-            new MissedCard(CardSuit.Spades, CardValue._6, gameField),
-            new MissedCard(CardSuit.Spades, CardValue._7, gameField),
-            new MissedCard(CardSuit.Spades, CardValue._8, gameField),
+            new MissedCard(CardSuit.Spades, CardValue.Two, gameField),
+            new MissedCard(CardSuit.Spades, CardValue.Three, gameField),
+            new MissedCard(CardSuit.Spades, CardValue.Four, gameField),
+            new MissedCard(CardSuit.Spades, CardValue.Five, gameField),
+            new MissedCard(CardSuit.Spades, CardValue.Six, gameField),
+            new MissedCard(CardSuit.Spades, CardValue.Seven, gameField),
+            new MissedCard(CardSuit.Spades, CardValue.Eight, gameField),
 
             #endregion
 
@@ -255,11 +255,11 @@ namespace Bang.GameLogic
             new PanicCard(CardSuit.Hearts, CardValue.Jack, gameField),
             new PanicCard(CardSuit.Hearts, CardValue.Queen, gameField),
             new PanicCard(CardSuit.Hearts, CardValue.Ace, gameField),
-            new PanicCard(CardSuit.Diamonds, CardValue._8, gameField),
-            new SaloonCard(CardSuit.Hearts, CardValue._5, gameField),
-            new StagecoachCard(CardSuit.Spades, CardValue._9, gameField),
-            new StagecoachCard(CardSuit.Spades, CardValue._9, gameField),
-            new WellsFargoCard(CardSuit.Hearts, CardValue._3, gameField),
+            new PanicCard(CardSuit.Diamonds, CardValue.Eight, gameField),
+            new SaloonCard(CardSuit.Hearts, CardValue.Five, gameField),
+            new StagecoachCard(CardSuit.Spades, CardValue.Nine, gameField),
+            new StagecoachCard(CardSuit.Spades, CardValue.Nine, gameField),
+            new WellsFargoCard(CardSuit.Hearts, CardValue.Three, gameField),
 
             #endregion
         };

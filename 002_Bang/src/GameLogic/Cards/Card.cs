@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Bang.GameLogic.GameFlowControllers;
-using Bang.GameLogic.Patterns.Observer;
 
 namespace Bang.GameLogic.Cards
 {

@@ -86,7 +86,7 @@ namespace Bang.GameLogic.Characters {
 		public override void Notify(Notification notification, Object notifiedBy, params Object[] data) {
 			// Only BANG! cards are changed; other played cards are ignored. The value is assigned
 			// rather than added, so the requirement is exactly 2 whatever it was before.
-			if(notification == Notification.PlayCard) {
+			if(notification == Notification.PlayedBangCard) {
 				if(notifiedBy is BangCard c) {
 					c.MissesNeeded = MISSED_NEEDED;
 				}

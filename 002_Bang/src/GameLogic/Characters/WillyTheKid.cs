@@ -77,9 +77,8 @@ namespace Bang.GameLogic.Characters {
 		/// <see cref="GameFieldEvents.AddNotification(Notification, Object, Object, Object, Object, Object)" />
 		/// <see cref="GameFieldEvents.AddNotification(Notification, Object, params Object[])" />
 		public override void Notify(Notification notification, Object notifiedBy, params Object[] data) {
-			if(notification == Notification.PlayCard) {
-				// The permission is restored after any played card, not only a BANG!, so a used-up
-				// BANG! allowance never lasts past the next play.
+			if(notification == Notification.PlayedBangCard) {
+				// The permission is restored after each BANG! played, so the allowance never runs out.
 				this.Owner.TemporaryTurnState.CanPlayBang = true;
 			}
 		}
