@@ -173,7 +173,7 @@ namespace Bang.Networking.ServerSide
             }
             // Once the game has left the Lobby phase, new players are refused even when seats are
             // free.
-            if (lobby.Game.GamePhase != GamePhase.Lobby)
+            if (lobby.Game.GamePhase != GamePhase.WaitingInLobby)
             {
                 message.Status = JoinLobbyNetworkMessage.StatusType.GameAlreadyStarted;
                 _communicationManager.SendToClient(message.SenderGuid, message);
@@ -267,7 +267,10 @@ namespace Bang.Networking.ServerSide
 
             // After new settings, players beyond the new capacity are kicked, starting from the
             // end of the list.
+            // The lobby is filed again, because its visibility picks the map that holds it.
+            RemoveLobby(lobby);
             lobby.ChangeSettings(message.Lobby);
+            AddLobby(lobby);
 
             while (lobby.Players.Count > lobby.Capacity && lobby.Players.Any())
             {
@@ -352,10 +355,10 @@ namespace Bang.Networking.ServerSide
             TurnPhase turnPhase = lobby.Game.Field.TurnPhase;
             // The phase is captured before EndTurnChecked, which changes it. The log is only
             // broadcast when the player ended the turn during one of these active phases.
-            bool playerIsInActiveTurnPhase = turnPhase == TurnPhase.ChooseActionAvailableCards 
-                                             || turnPhase == TurnPhase.ChooseTarget 
-                                             || turnPhase == TurnPhase.ChooseBlowCardCancellationAction
-                                             || turnPhase == TurnPhase.Discard;
+            bool playerIsInActiveTurnPhase = turnPhase == TurnPhase.PlayingCardsFromHand 
+                                             || turnPhase == TurnPhase.ChoosingTarget 
+                                             || turnPhase == TurnPhase.ReactingToCard
+                                             || turnPhase == TurnPhase.DiscardingCards;
             RulesCheckResult result = lobby.Game.EndTurnChecked();
             if (result == RulesCheckResult.Ok)
             {
@@ -471,7 +474,7 @@ namespace Bang.Networking.ServerSide
                 return;
             }
 
-            var log = new GameLog {LogType = GameLogType.DiscardCardFromHand, PlayerPosition = lobby.Game.Field.CurrentPlayerPosition};
+            var log = new GameLog {LogType = GameLogType.DiscardFromHand, PlayerPosition = lobby.Game.Field.CurrentPlayerPosition};
             List<Cards.Card> currPlayerCardsInHand = lobby.Game.Field.CurrentPlayer.CardsInHand;
             // Read before discarding, since the card leaves the hand on success.
             if (0 <= message.CardIndex && message.CardIndex <= currPlayerCardsInHand.Count - 1)
@@ -509,8 +512,15 @@ namespace Bang.Networking.ServerSide
                 return;
             }
 
-            // All seated players move to InGame together, and then everyone gets their first view
-            // of the field.
+            MoveAllPlayersToGame(lobby);
+        }
+
+        /// <summary>
+        /// All seated players move to InGame together, and then everyone gets their first view of
+        /// the field.
+        /// </summary>
+        private void MoveAllPlayersToGame(Lobby lobby)
+        {
             for (int i = 0; i < lobby.Game.Field.Players.Count; i++)
             {
                 Player player = lobby.Game.Field.Players[i];
@@ -561,9 +571,9 @@ namespace Bang.Networking.ServerSide
             List<Cards.Card> cardsToChoose = lobby.Game.Field.CardsToChoose;
             if (0 <= message.CardIndex && message.CardIndex <= cardsToChoose.Count - 1)
             {
-                // When the choice is private, the log records NoCard so that other players do not
+                // When the choice is private, the log records CardType.None so that other players do not
                 // learn which card was taken.
-                log.CardType = lobby.Game.Field.CardsToChooseArePrivate ? Cards.CardType.NoCard : cardsToChoose[message.CardIndex].CardType;
+                log.CardType = lobby.Game.Field.CardsToChooseArePrivate ? Cards.CardType.None : cardsToChoose[message.CardIndex].CardType;
             }
             
             RulesCheckResult result = lobby.Game.ChooseCardChecked(message.CardIndex);
@@ -620,7 +630,7 @@ namespace Bang.Networking.ServerSide
                 return;
             }
             
-            var log = new GameLog {LogType = GameLogType.ChooseAction, PlayerPosition = lobby.Game.Field.CurrentPlayerPosition};
+            var log = new GameLog {LogType = GameLogType.ChooseGameAction, PlayerPosition = lobby.Game.Field.CurrentPlayerPosition};
             
             List<GameAction> gameActions = lobby.Game.Field.GameActionsToChoose;
             if (0 <= message.ActionIndex && message.ActionIndex <= gameActions.Count - 1)
@@ -651,10 +661,10 @@ namespace Bang.Networking.ServerSide
             }
 
             // Leaving is only allowed after game over; earlier requests get
-            // CannotPerformActionNow.
+            // InvalidAction.
             if (!lobby.Game.IsGameOver())
             {
-                SendActionAgainstRulesMessage(message.SenderGuid, RulesCheckResult.CannotPerformActionNow);
+                SendActionAgainstRulesMessage(message.SenderGuid, RulesCheckResult.InvalidAction);
                 return;
             }
 
@@ -700,7 +710,7 @@ namespace Bang.Networking.ServerSide
             {
                 RemoveLobby(lobby);
             }
-            else if (game.GamePhase == GamePhase.PlayingTurns && !game.IsGameOver())
+            else if (game.GamePhase == GamePhase.Playing && !game.IsGameOver())
             {
                 // mark player as AFK
                 Player afkPlayer = game.Field.Players.Find(p => p.Nickname == nickname);
@@ -714,19 +724,19 @@ namespace Bang.Networking.ServerSide
                 }
 
                 // broadcast game log that this player is AFK
-                var afkLog = new GameLog {LogType = GameLogType.UserGivenAfk, PlayerPosition = afkPlayer.PositionInGameField};
+                var afkLog = new GameLog {LogType = GameLogType.PlayerDisconnected, PlayerPosition = afkPlayer.PositionInGameField};
                 Broadcast(lobby.Players, new GameLogNetworkMessage {GameLog = afkLog});
                 
                 // play for this player if it's their turn
                 if (game.Field.CurrentPlayerPosition == afkPlayer.PositionInGameField)
                 {
-                    var skipLog = new GameLog {LogType = GameLogType.UserBlowTurn, PlayerPosition = afkPlayer.PositionInGameField};
+                    var skipLog = new GameLog {LogType = GameLogType.PlayerTurnSkipped, PlayerPosition = afkPlayer.PositionInGameField};
                     Broadcast(lobby.Players, new GameLogNetworkMessage {GameLog = skipLog});
 
                     SkipCurrentPlayerTurnAndBroadcastGameField(game);
                 }
             }
-            else if (game.GamePhase == GamePhase.ChoosingCharacter)
+            else if (game.GamePhase == GamePhase.CharacterChoice)
             {
                 // choose the first offered character for the AFK player
                 game.HandleCharacterChoice(nickname, 0);
@@ -737,9 +747,14 @@ namespace Bang.Networking.ServerSide
                 {
                     _lobbiesWithAfkPlayers.Add(lobby);
                 }
+                // The AFK player's choice may be the last one, which starts the game.
+                if (game.AllPlayersChoseCharacter())
+                {
+                    MoveAllPlayersToGame(lobby);
+                }
             }
             // if player is in lobby
-            else if (game.GamePhase == GamePhase.Lobby)
+            else if (game.GamePhase == GamePhase.WaitingInLobby)
             {
                 // send new player list to other players in lobby
                 SendViewLobbyMessageToAllPlayersInLobby(lobby);
@@ -779,8 +794,9 @@ namespace Bang.Networking.ServerSide
                 }
                 
                 // At most one turn per lobby is skipped per call. If the next player is also AFK,
-                // their turn is handled on a later call.
-                if (game.Field.CurrentPlayer.IsAfk)
+                // their turn is handled on a later call. During character choice there are no
+                // turns to skip yet.
+                if (game.GamePhase == GamePhase.Playing && game.Field.CurrentPlayer.IsAfk)
                 {
                     // get current player position for the log
                     int currentPlayerPosition = game.Field.CurrentPlayerPosition;
@@ -789,7 +805,7 @@ namespace Bang.Networking.ServerSide
                     SkipCurrentPlayerTurnAndBroadcastGameField(game);
                     
                     // broadcast new action log
-                    var log = new GameLog {LogType = GameLogType.UserBlowTurn, PlayerPosition = currentPlayerPosition};
+                    var log = new GameLog {LogType = GameLogType.PlayerTurnSkipped, PlayerPosition = currentPlayerPosition};
                     Broadcast(lobby.Players, new GameLogNetworkMessage {GameLog = log});
                 }
             }

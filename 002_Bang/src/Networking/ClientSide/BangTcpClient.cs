@@ -4,7 +4,6 @@ using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using Bang.Networking.NetworkMessages;
 using System.IO;
-using UnityEngine;
 
 namespace Bang.Networking.ClientSide
 {
