@@ -5,7 +5,6 @@ using Bang.GameLogic;
 using Bang.GameLogic.Cards;
 using Bang.GameLogic.Characters;
 using Bang.GameLogic.Roles;
-using UnityEngine;
 
 namespace Bang.Ai
 {
@@ -22,31 +21,31 @@ namespace Bang.Ai
 
             AppaloosaInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Appaloosa);
             BangInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Bang);
-            BarrelInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Barrel);
-            BeerInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Beer);
+            BarrelInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Barile);
+            BeerInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Birra);
             CarabineInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Carabine);
             CatBalouInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.CatBalou);
-            DuelInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Duel);
-            DynamiteInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Dynamite);
+            DuelInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Duello);
+            DynamiteInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Dinamite);
             GatlingInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Gatling);
-            GeneralStoreInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.GeneralStore);
-            IndiansInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Indians);
-            JailInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Jail);
-            MissedInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Missed);
+            GeneralStoreInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Emporio);
+            IndiansInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Indiani);
+            JailInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Prigione);
+            MissedInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Mancato);
             MustangInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Mustang);
-            PanicInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Panic);
+            PanicInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Panico);
             RemingtonInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Remington);
             SaloonInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Saloon);
             SchofieldInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Schofield);
-            StagecoachInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Stagecoach);
+            StagecoachInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Diligenza);
             VolcanicInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Volcanic);
             WellsFargoInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.WellsFargo);
             WinchesterInHandCount = myPlayer.CardsInHand.Count(c => c.CardType == CardType.Winchester);
 
-            HasBarrelInFront = myPlayer.CardsInFront.Find(c => c.CardType == CardType.Barrel) != null;
+            HasBarrelInFront = myPlayer.CardsInFront.Find(c => c.CardType == CardType.Barile) != null;
             HasVolcanicInFront = myPlayer.CardsInFront.Find(c => c.CardType == CardType.Volcanic) != null;
-            HasDynamiteInFront = myPlayer.CardsInFront.Find(c => c.CardType == CardType.Dynamite) != null;
-            HasJailInFront = myPlayer.CardsInFront.Find(c => c.CardType == CardType.Jail) != null;
+            HasDynamiteInFront = myPlayer.CardsInFront.Find(c => c.CardType == CardType.Dinamite) != null;
+            HasJailInFront = myPlayer.CardsInFront.Find(c => c.CardType == CardType.Prigione) != null;
 
             Role = myPlayer.Role;
             Character = myPlayer.Character.CharacterType;
@@ -60,11 +59,11 @@ namespace Bang.Ai
             TurnPhase = gf.TurnPhase;
             // Idle marks "nothing pending", so this field always holds a real enum value.
             // IsCardEffectResolving relies on that.
-            CardInEffect = gf.CardInEffect == null ? CardType.Idle : gf.CardInEffect.CardType;
+            CardInEffect = gf.CardInEffect == null ? CardType.None : gf.CardInEffect.CardType;
             // Idle plays the same role here for abilities. IsCharacterAbilityResolving relies on
             // it.
             CharacterAbilityInEffect = gf.CharacterAbilityInEffect == null
-                ? CharacterType.Idle
+                ? CharacterType.None
                 : gf.CharacterAbilityInEffect.CharacterType;
 
 
@@ -161,7 +160,7 @@ namespace Bang.Ai
         /// </summary>
         public bool IsCharacterAbilityResolving()
         {
-            return CharacterAbilityInEffect != CharacterType.Idle;
+            return CharacterAbilityInEffect != CharacterType.None;
         }
 
         /// <summary>
@@ -170,7 +169,7 @@ namespace Bang.Ai
         /// </summary>
         public bool IsCardEffectResolving()
         {
-            return CardInEffect != CardType.Idle;
+            return CardInEffect != CardType.None;
         }
 
         /// <summary>
@@ -329,10 +328,10 @@ namespace Bang.Ai
             AttacksOnSheriff = attacksTracker.GetTargetedOffenseSum(o, sheriff);
             
             CharacterType = o.Character.CharacterType;
-            HasBarrelInFront = o.CardsInFront.Find(c => c.CardType == CardType.Barrel) != null;
+            HasBarrelInFront = o.CardsInFront.Find(c => c.CardType == CardType.Barile) != null;
             HasVolcanicInFront = o.CardsInFront.Find(c => c.CardType == CardType.Volcanic) != null;
-            HasDynamiteInFront = o.CardsInFront.Find(c => c.CardType == CardType.Dynamite) != null;
-            HasJailInFront = o.CardsInFront.Find(c => c.CardType == CardType.Jail) != null;
+            HasDynamiteInFront = o.CardsInFront.Find(c => c.CardType == CardType.Dinamite) != null;
+            HasJailInFront = o.CardsInFront.Find(c => c.CardType == CardType.Prigione) != null;
             CurrentHealth = o.CurrentHealth;
             CardsInHandCount = o.CardsInHand.Count;
             WeaponRange = o.WeaponRange;

@@ -5,7 +5,6 @@ using Bang.GameLogic.Cards.InterfaceCards;
 using Bang.GameLogic.Characters;
 using Bang.GameLogic.Roles;
 using Bang.GameLogic.Rules;
-using Bang.Util;
 using System;
 using System.Collections.Generic;
 using Random = System.Random;
@@ -66,33 +65,33 @@ namespace Bang.Ai
                 case TurnPhase.PlayingCardsFromHand:
                     return ReactToTurnPhasePlayingCardsFromHand(gameField);
 
-                case TurnPhase.DiscardingCardsDownToMaxHealth:
+                case TurnPhase.DiscardingCards:
                     return ReactToTurnPhaseDiscardingCards(gameField);
 
-                case TurnPhase.ChooseCard:
+                case TurnPhase.ChoosingCard:
                     return ReactToTurnPhaseChooseCard(gameField);
 
-                case TurnPhase.ReactingAgainstCardEffect:
+                case TurnPhase.ReactingToCard:
                     return ReactToTurnPhaseReactingToCard(gameField);
 
-                case TurnPhase.Drawing:
+                case TurnPhase.DrawingForEffect:
                     return ReactToTurnPhaseDrawingForEffect(gameField);
 
-                case TurnPhase.ShowingCardDrawn:
+                case TurnPhase.ShowingCardDrawnForEffect:
                     return ReactToTurnPhaseShowingCardDrawnForEffect(gameField);
 
-                case TurnPhase.ChooseTarget:
+                case TurnPhase.ChoosingTarget:
                     return ReactToTurnPhaseChoosingTarget(gameField);
 
-                case TurnPhase.ChooseAction:
+                case TurnPhase.ChoosingAction:
                     return ReactToTurnPhaseChoosingAction(gameField);
 
                 case TurnPhase.RecoveringFromLethalDamage:
                     return ReactToTurnPhaseRecoveringFromLethalDamageAction(gameField);
 
-                case TurnPhase.BangWon:
-                case TurnPhase.OutlawsWon:
-                case TurnPhase.RenegadeWon:
+                case TurnPhase.SheriffAndDeputiesVictory:
+                case TurnPhase.OutlawsVictory:
+                case TurnPhase.RenegadeVictory:
                     return ReactToGameOver(gameField);
 
                 default:
@@ -359,7 +358,7 @@ namespace Bang.Ai
                     {
                         if(blueCard is WeaponCard weaponCard)
                         {
-                            if(weaponCard.CardType == CardType.Barrel)
+                            if(weaponCard.CardType == CardType.Barile)
                             {
                                 return i;
                             }

@@ -60,13 +60,13 @@ namespace Bang.Ai
                 case CardType.WellsFargo:
                     return 75;
 
-                case CardType.Duel:
+                case CardType.Duello:
                     return 90;
 
-                case CardType.Indians:
+                case CardType.Indiani:
                     return 90;
 
-                case CardType.Panic:
+                case CardType.Panico:
                     return 75;
 
                 case CardType.CatBalou:

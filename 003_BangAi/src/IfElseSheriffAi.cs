@@ -137,7 +137,7 @@ namespace Bang.Ai
             for(int i = 0; i < gf.Players.Count; i++)
             {
                 Player target = gf.Players[i];
-                if(bang.CheckRulesBeforePlayingFromHand(me, target) == RulesCheckResult.Success)
+                if(bang.CheckRulesBeforePlayingFromHand(me, target) == RulesCheckResult.Ok)
                 {
                     if(target.CurrentHealth > 1)
                     {
@@ -180,7 +180,7 @@ namespace Bang.Ai
         private bool IsViceAlive(GameField gf)
         {
             // A player counts only when guessed Vice and above 0 health.
-            return gf.Players.FindIndex(p => _guessedRoles[p.PositionInGameField] == RoleType.Vice && p.CurrentHealth > 0) != -1;
+            return gf.Players.FindIndex(p => _guessedRoles[p.PositionInGameField] == RoleType.Deputy && p.CurrentHealth > 0) != -1;
         }
     }
 }

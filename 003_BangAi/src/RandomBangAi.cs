@@ -4,7 +4,6 @@ using Bang.Commands;
 using Bang.GameLogic;
 using Bang.GameLogic.Characters;
 using Bang.GameLogic.Roles;
-using UnityEngine;
 using Random = System.Random;
 
 namespace Bang.Ai

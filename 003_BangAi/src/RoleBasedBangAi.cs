@@ -63,7 +63,7 @@ namespace Bang.Ai
             _mainAi = role switch
             {
                 RoleType.Sheriff => _sheriffAi,
-                RoleType.Vice => _viceAi,
+                RoleType.Deputy => _viceAi,
                 RoleType.Outlaw => _outlawAi,
                 RoleType.Renegade => _renegadeAi,
                 _ => new RandomBangAi()

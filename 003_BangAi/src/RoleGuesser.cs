@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Bang.GameLogic;
 using Bang.GameLogic.Roles;
+using Bang.GameLogic.Rules;
 
 namespace Bang.Ai
 {
@@ -9,6 +10,34 @@ namespace Bang.Ai
     {
         public RoleGuesser()
         {
+        }
+
+        /// <summary>
+        /// Guesses one role per seat as seen from the player at position. Known roles are kept;
+        /// the roles still unaccounted for go to the other seats, the outlaws' to those that
+        /// attacked that player most, then the renegade's, then the deputies'.
+        /// </summary>
+        public static List<RoleType> GuessPlayersRoles(GameField gameField, int position, BangTargetedAttacksTracker attacksTracker)
+        {
+            List<RoleType> result = gameField.Players.Select(p => p.Role).ToList();
+            List<RoleType> unassignedRoles = gameField.GetPlayersRolesInGame();
+            foreach (RoleType knownRole in result)
+            {
+                unassignedRoles.Remove(knownRole);
+            }
+
+            Player me = gameField.Players[position];
+            var unknownSeats = gameField.Players
+                .Where(p => p.Role == RoleType.Unknown)
+                .OrderByDescending(p => attacksTracker.GetTargetedOffenseSum(p, me))
+                .Select(p => p.PositionInGameField);
+            var rolesByHostility = unassignedRoles
+                .OrderBy(r => r == RoleType.Outlaw ? 0 : r == RoleType.Renegade ? 1 : 2);
+            foreach (var (seat, role) in unknownSeats.Zip(rolesByHostility))
+            {
+                result[seat] = role;
+            }
+            return result;
         }
 
         /// <summary>
@@ -78,7 +107,7 @@ namespace Bang.Ai
                 }
             }
 
-            List<RoleType> result = gfWithAssignedRoles.GetPlayersRolesInGame();
+            List<RoleType> result = gfWithAssignedRoles.Players.Select(p => p.Role).ToList();
             
             return result;
         }

@@ -94,6 +94,7 @@ namespace Bang.GameLogic
         {
             return new DrawFirstCardFromAnotherPlayerGameAction()
             {
+                _gameField = gameField,
                 _playerWhoExecutedThisPosition = _playerWhoExecutedThisPosition
             };
         }

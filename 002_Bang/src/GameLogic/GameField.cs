@@ -83,6 +83,14 @@ namespace Bang.GameLogic
             return new GameField(this);
         }
 
+        /// <summary>
+        /// The roles that a game of this many players deals, one entry a seat.
+        /// </summary>
+        public List<RoleType> GetPlayersRolesInGame()
+        {
+            return CardFactory.CreateAllRoles(Players.Count);
+        }
+
         public bool IsReceiverClientTurn()
         {
             return ReceiverClientPlayerPosition == CurrentPlayerPosition;
