@@ -45,7 +45,7 @@ namespace Bang.Client.Misc
         {
             // None shows the card back and clears the description. The image and name are left as
             // they were.
-            if (role == RoleType.None)
+            if (role == RoleType.Unknown)
             {
                 roleDescriptionText.text = "";
                 roleBackside.SetActive(true);

@@ -23,11 +23,11 @@ namespace Bang.Client.SpriteManagers
         {
             return role switch
             {
-                RoleType.Bandit => bandit,
+                RoleType.Outlaw => bandit,
                 RoleType.Renegade => renegade,
                 RoleType.Sheriff => sheriff,
-                RoleType.Vice => vice,
-                RoleType.Hidden => backside,
+                RoleType.Deputy => vice,
+                RoleType.Unknown => backside,
                 _ => throw new ArgumentException($"Given RoleType is not supported: {role}")
             };
         }

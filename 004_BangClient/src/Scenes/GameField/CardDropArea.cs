@@ -34,7 +34,7 @@ namespace Bang.Client.Scenes.GameField
             LastDroppedCardManager = cardInHandManager;
             cardInHandManager.ParentOnEndDrag = lastPlayedCardDisplay;
             // In the Pouch phase a dropped card is discarded. In any other phase it is played.
-            if (GameFieldScreen.Singleton.CurrentGameField.TurnPhase == GameLogic.TurnPhase.Pouch)
+            if (GameFieldScreen.Singleton.CurrentGameField.TurnPhase == GameLogic.TurnPhase.DiscardingCards)
             {
                 DiscardLastDroppedCard();
             }

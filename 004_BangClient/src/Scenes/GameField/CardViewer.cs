@@ -20,7 +20,7 @@ namespace Bang.Client.Scenes.GameField
         /// </summary>
         public void ViewCard(Card card)
         {
-            if (card.CardType == CardType.Hidden)
+            if (card.CardType == CardType.Backside)
             {
                 ViewHiddenCard();
             }
@@ -35,7 +35,7 @@ namespace Bang.Client.Scenes.GameField
             // Both images get the hidden sprite but are fully transparent, and the value text is
             // cleared.
             Color transparent = new Color(0, 0, 0, 0);
-            Sprite hiddenCardSprite = CardSpriteManager.Singleton.GetSprite(CardType.Hidden);
+            Sprite hiddenCardSprite = CardSpriteManager.Singleton.GetSprite(CardType.Backside);
 
             cardImage.sprite = hiddenCardSprite;
             cardImage.color = transparent;

@@ -280,26 +280,26 @@ namespace Bang.Client.Scenes.GameField
             // which relies on a freshly loaded screen.
             switch (turnPhase)
             {
-                case TurnPhase.ChooseCard:
+                case TurnPhase.ChoosingCard:
                     chooseCardOverlay.gameObject.SetActive(true);
                     chooseCardOverlay.StartCardChoice(CurrentGameField.CardsToChoose);
                     break;
 
-                case TurnPhase.ChooseGameAction:
+                case TurnPhase.ChoosingAction:
                     chooseGameActionOverlay.gameObject.SetActive(true);
                     chooseGameActionOverlay.StartGameActionChoice(CurrentGameField.GameActionsToChoose);
                     break;
 
                 // Both phases share the draw-for-effect overlay, which reads the whole game field.
-                case TurnPhase.ForBangCardEffect:
-                case TurnPhase.CharacterAbility:
+                case TurnPhase.DrawingForEffect:
+                case TurnPhase.ShowingCardDrawnForEffect:
                     drawForEffectOverlay.gameObject.SetActive(true);
                     drawForEffectOverlay.StartDrawForEffect(CurrentGameField);
                     break;
 
-                case TurnPhase.GameOver:
-                case TurnPhase.RunOutOfCards:
-                case TurnPhase.GameAborted:
+                case TurnPhase.SheriffAndDeputiesVictory:
+                case TurnPhase.OutlawsVictory:
+                case TurnPhase.RenegadeVictory:
                     gameOverOverlay.gameObject.SetActive(true);
                     gameOverOverlay.StartGameOver(turnPhase);
                     break;
@@ -357,7 +357,7 @@ namespace Bang.Client.Scenes.GameField
 
             // Playing and Discard show the end-turn label. Every other phase shows the skip-turn
             // label.
-            if (turnPhase == TurnPhase.Playing || turnPhase == TurnPhase.Discard)
+            if (turnPhase == TurnPhase.PlayingCardsFromHand || turnPhase == TurnPhase.DiscardingCards)
             {
                 endTurnText.gameObject.SetActive(true);
                 skipTurnText.gameObject.SetActive(false);
@@ -371,13 +371,13 @@ namespace Bang.Client.Scenes.GameField
 
             // In these phases the button stays visible but cannot be clicked. Nothing here sets
             // interactable back to true, so the prefab's default decides the other phases.
-            if (turnPhase == TurnPhase.BeforeDrawing ||
-                turnPhase == TurnPhase.ChooseCard ||
-                turnPhase == TurnPhase.ForBangCardEffect ||
-                turnPhase == TurnPhase.CharacterAbility ||
-                turnPhase == TurnPhase.ChooseGameAction ||
-                turnPhase == TurnPhase.TargetSelection ||
-                turnPhase == TurnPhase.WaitingForResponse)
+            if (turnPhase == TurnPhase.Start ||
+                turnPhase == TurnPhase.ChoosingCard ||
+                turnPhase == TurnPhase.DrawingForEffect ||
+                turnPhase == TurnPhase.ShowingCardDrawnForEffect ||
+                turnPhase == TurnPhase.ChoosingAction ||
+                turnPhase == TurnPhase.ChoosingTarget ||
+                turnPhase == TurnPhase.ReactingToCard)
             {
                 endTurnButton.interactable = false;
             }

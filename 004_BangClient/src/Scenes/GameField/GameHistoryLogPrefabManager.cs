@@ -44,22 +44,22 @@ namespace Bang.Client.Scenes.GameField
             var complexLogTextBegin = playerLocalizedString.GetLocalizedString() + " " + playerNickname + " " +
                                       logTypeLocalizedString;
 
-            if (log.LogType == GameLogType.ReducePlayerHealth)
+            if (log.LogType == GameLogType.ChooseTarget)
             {
                 string targetNickname = gameField.Players[log.TargetPosition].Nickname;
                 logText.text = complexLogTextBegin + ": " + targetNickname + ".";
             }
-            else if (log.LogType == GameLogType.AppliedGameAction)
+            else if (log.LogType == GameLogType.ChooseGameAction)
             {
                 logText.text = complexLogTextBegin + ": " +
                                GameActionLocalization.GetLocalizedString(log.GameActionType) + ".";
             }
-            else if (log.LogType == GameLogType.PlayedCardFromHand
-                     || log.LogType == GameLogType.PutCardInFront
-                     || log.LogType == GameLogType.DrewCard
-                     || log.LogType == GameLogType.DiscardedCard)
+            else if (log.LogType == GameLogType.PlayCardFromHand
+                     || log.LogType == GameLogType.UseCardInFront
+                     || log.LogType == GameLogType.ChooseCard
+                     || log.LogType == GameLogType.DiscardFromHand)
             {
-                if (log.CardType == CardType.Unknown)
+                if (log.CardType == CardType.None)
                 {
                     logText.text = complexLogTextBegin + ": " + unknownCardLocalizedString.GetLocalizedString();
                 }

@@ -67,15 +67,15 @@ namespace Bang.Client.Scenes.GameField
 
         private void ViewRoleThatWon(TurnPhase turnPhase)
         {
-            if (turnPhase == TurnPhase.OutlawsWinAnimation)
+            if (turnPhase == TurnPhase.OutlawsVictory)
             {
                 outlawViewer.gameObject.SetActive(true);
             } 
-            else if (turnPhase == TurnPhase.RenegadeWinAnimation)
+            else if (turnPhase == TurnPhase.RenegadeVictory)
             {
                 renegadeViewer.gameObject.SetActive(true);
             }
-            else if (turnPhase == TurnPhase.SheriffAndDeputyWinAnimation)
+            else if (turnPhase == TurnPhase.SheriffAndDeputiesVictory)
             {
                 // The sheriff and the deputy win together, so both viewers are shown.
                 sheriffViewer.gameObject.SetActive(true);

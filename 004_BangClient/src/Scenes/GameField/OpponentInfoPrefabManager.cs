@@ -89,7 +89,7 @@ namespace Bang.Client.Scenes.GameField
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (GameFieldScreen.Singleton.CurrentGameField.TurnPhase != TurnPhase.TargetSelection) return;
+            if (GameFieldScreen.Singleton.CurrentGameField.TurnPhase != TurnPhase.ChoosingTarget) return;
 
             ClientCommunicationManager.Singleton.ChooseTarget(Opponent.PositionInGameField);
         }

@@ -43,7 +43,7 @@ namespace Bang.Client.Scenes.GameField
             }
             else
             {
-                backsideRoleViewer.ViewRole(RoleType.None);
+                backsideRoleViewer.ViewRole(RoleType.Unknown);
             }
         }
     }

@@ -85,7 +85,7 @@ namespace Bang.Networking.ClientSide
         /// <summary>
         /// The message is dropped when no game field screen is loaded.
         /// </summary>
-        public static void ViewLastActionAgainstRules(RulesCheckResult? reason)
+        public static void ViewLastActionAgainstRules(RulesCheckResult reason)
         {
             if (GameFieldScreen.Singleton != null)
             {
