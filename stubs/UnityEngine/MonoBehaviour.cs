@@ -34,7 +34,15 @@ namespace UnityEngine
                 var info = type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, Type.EmptyTypes);
                 if (info != null)
                 {
-                    info.Invoke(this, null);
+                    // As the engine does, a failing script is logged and the frame goes on.
+                    try
+                    {
+                        info.Invoke(this, null);
+                    }
+                    catch (TargetInvocationException e)
+                    {
+                        Debug.LogError(e.InnerException);
+                    }
                     return;
                 }
             }
@@ -85,8 +93,18 @@ namespace UnityEngine
             }
             Invoke("Update");
             foreach (var routine in _coroutines.ToList())
-                if (_coroutines.Contains(routine) && !Step(routine))
+            {
+                try
+                {
+                    if (_coroutines.Contains(routine) && !Step(routine))
+                        _coroutines.Remove(routine);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogError(e);
                     _coroutines.Remove(routine);
+                }
+            }
         }
 
         /// <summary>

@@ -283,6 +283,10 @@ namespace Bang.Client.Scenes.ServerList
         public void OnEditServerDoneButtonClick()
         {
             _editServerInputFormManager.EditServerRecordFromInputForm();
+            // The list and the add form come back once the edit is done.
+            serverList.SetActive(true);
+            addServerDoneButton.SetActive(true);
+            editServerDoneButton.SetActive(false);
         }
 
         public void OnDeleteButtonClick()
