@@ -124,7 +124,7 @@ namespace Bang.Examples.ClientHost
                     Set(Find(parts[0]), argument);
                     break;
                 case "drag":
-                    Drag(Find(parts[0]), Find(argument));
+                    Drag(Find(parts[0]), argument);
                     break;
                 case "call":
                     Call(parts[0], argument);
@@ -153,14 +153,20 @@ namespace Bang.Examples.ClientHost
             }
             foreach (var handler in target.GetComponents<IPointerClickHandler>())
                 handler.OnPointerClick(new PointerEventData { clickCount = clickCount });
+            if (clickCount == 1)
+                foreach (var behaviour in target.GetComponents<MonoBehaviour>())
+                    behaviour.GetType().GetMethod("OnClick", Type.EmptyTypes)?.Invoke(behaviour, null);
         }
 
-        private static void Drag(GameObject dragged, GameObject target)
+        /// <summary>
+        /// The target is looked up once the drag has begun, as a drop area may show only then.
+        /// </summary>
+        private static void Drag(GameObject dragged, string target)
         {
             var eventData = new PointerEventData { pointerDrag = dragged };
             foreach (var handler in dragged.GetComponents<IBeginDragHandler>())
                 handler.OnBeginDrag(eventData);
-            foreach (var handler in target.GetComponents<IDropHandler>())
+            foreach (var handler in Find(target).GetComponents<IDropHandler>())
                 handler.OnDrop(eventData);
             foreach (var handler in dragged.GetComponents<IEndDragHandler>())
                 handler.OnEndDrag(eventData);
@@ -240,6 +246,8 @@ namespace Bang.Examples.ClientHost
                 details.Add($"\"{label.text}\"");
             if (o.GetComponent<Button>() is { } button)
                 details.Add(button.interactable ? "button" : "button, disabled");
+            else if (o.GetComponents<MonoBehaviour>().Any(b => b is IPointerClickHandler || b.GetType().GetMethod("OnClick", Type.EmptyTypes) != null))
+                details.Add("clickable");
             if (o.GetComponent<Toggle>() is { } toggle)
                 details.Add($"toggle {(toggle.isOn ? "on" : "off")}");
             if (o.GetComponent<Slider>() is { } slider)

@@ -161,6 +161,8 @@ namespace Bang.Examples.ClientHost
                     return existing;
                 var child = Child(owner.gameObject, field.Name, HiddenAtStart(owner, field));
                 var component = child.AddComponent(type);
+                if (component is TMP_Text label)
+                    label.text = field.Name;
                 Fill(component, depth + 1);
                 Connect(owner, field.Name, component);
                 return component;
@@ -246,28 +248,18 @@ namespace Bang.Examples.ClientHost
 
         /// <summary>
         /// The buttons a scene has for handlers that no field names: OnPlayButtonClick gets a
-        /// playButton, and OnClick a button on the object itself.
+        /// playButton. An object whose script has OnClick is clicked itself.
         /// </summary>
         private static void AddButtonsForHandlers(MonoBehaviour behaviour)
         {
             foreach (var method in behaviour.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
             {
-                if (method.GetParameters().Length != 0 || !method.Name.StartsWith("On") || !method.Name.EndsWith("Click") || method.Name.EndsWith("DoubleClick"))
+                if (method.GetParameters().Length != 0 || method.Name == "OnClick" || !method.Name.StartsWith("On") || !method.Name.EndsWith("Click") || method.Name.EndsWith("DoubleClick"))
                     continue;
-                Button button;
-                if (method.Name == "OnClick")
-                {
-                    if (behaviour.GetComponent<Button>() != null)
-                        continue;
-                    button = behaviour.gameObject.AddComponent<Button>();
-                }
-                else
-                {
-                    string name = char.ToLower(method.Name[2]) + method.Name.Substring(3, method.Name.Length - "OnClick".Length - 1);
-                    if (behaviour.transform.Find(name) != null || SerializedFields(behaviour.GetType()).Any(f => f.Name == name))
-                        continue;
-                    button = Child(behaviour.gameObject, name).AddComponent<Button>();
-                }
+                string name = char.ToLower(method.Name[2]) + method.Name.Substring(3, method.Name.Length - "OnClick".Length - 1);
+                if (behaviour.transform.Find(name) != null || SerializedFields(behaviour.GetType()).Any(f => f.Name == name))
+                    continue;
+                var button = Child(behaviour.gameObject, name).AddComponent<Button>();
                 button.onClick.AddListener(() => method.Invoke(behaviour, null));
             }
         }

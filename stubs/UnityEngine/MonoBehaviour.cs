@@ -80,17 +80,24 @@ namespace UnityEngine
             _coroutines.Clear();
         }
 
-        internal void Frame()
+        private bool Running => !destroyed && awakened && enabled && gameObject.activeInHierarchy;
+
+        /// <summary>
+        /// Start runs once, in the frame's first pass, before any script's Update.
+        /// </summary>
+        internal void StartIfNew()
         {
-            if (destroyed || !awakened || !enabled || !gameObject.activeInHierarchy)
-                return;
-            if (!_started)
+            if (Running && !_started)
             {
                 _started = true;
                 Invoke("Start");
-                if (destroyed || !enabled || !gameObject.activeInHierarchy)
-                    return;
             }
+        }
+
+        internal void Frame()
+        {
+            if (!Running || !_started)
+                return;
             Invoke("Update");
             foreach (var routine in _coroutines.ToList())
             {
@@ -196,7 +203,10 @@ namespace UnityEngine
         public static void Frame()
         {
             Input.BeginFrame();
-            foreach (var behaviour in Roots.ToList().SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(false)).ToList())
+            var behaviours = Roots.ToList().SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(false)).ToList();
+            foreach (var behaviour in behaviours)
+                behaviour.StartIfNew();
+            foreach (var behaviour in behaviours)
                 behaviour.Frame();
             Input.EndFrame();
             SceneManagement.SceneManager.LoadPendingScene();

@@ -1,4 +1,6 @@
 using System.Threading.Tasks;
+using Bang.Ai;
+using Bang.Common.Utils;
 using Bang.Client.Scenes.ServerList;
 using Bang.Commands;
 using Bang.Networking.ClientSide;
@@ -62,7 +64,11 @@ namespace Bang.Networking.ClientSide
             if (Singleton == null)
             {
                 Singleton = this;
-                _messageProcessor = new ClientMessageProcessor();
+                // A bot client answers with its own moves; the renegade bot class is abstract, so
+                // the random bot plays that role.
+                _messageProcessor = ConfigCommandLineArguments.Singleton.IsBot
+                    ? new AiClientMessageProcessor(new RoleBasedBangAi(new IfElseSheriffAi(), new IfElseViceAi(), new IfElseOutlawAi(), new RandomBangAi()), this)
+                    : new ClientMessageProcessor();
                 DontDestroyOnLoad(this);
             }
         }
