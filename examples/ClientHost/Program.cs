@@ -209,16 +209,22 @@ namespace Bang.Examples.ClientHost
             return Engine.RootObjects.ToList().SelectMany(Walk);
         }
 
+        /// <summary>
+        /// NAME, NAME#N for the N-th of that name, or PARENT/NAME for one inside another object.
+        /// </summary>
         private static GameObject Find(string name)
         {
-            string[] parts = name.Split('#');
+            string[] path = name.Split('/');
+            string[] parts = path[^1].Split('#');
             int index = parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0;
-            return Active().Where(o => o.name == parts[0]).Skip(index).FirstOrDefault()
+            bool Inside(GameObject o) => path.Length == 1 || (o.transform.parent != null && (o.transform.parent.gameObject.name == path[0] || Inside(o.transform.parent.gameObject)));
+            return Active().Where(o => o.name == parts[0] && Inside(o)).Skip(index).FirstOrDefault()
                 ?? throw new ArgumentException($"no active object '{name}'");
         }
 
         /// <summary>
-        /// The active objects, indented by depth, with their texts and control values.
+        /// The active objects, indented by depth, with their texts and control values; a blank
+        /// line ends the screen.
         /// </summary>
         private static string Screen()
         {
@@ -234,7 +240,7 @@ namespace Bang.Examples.ClientHost
             }
             foreach (var root in Engine.RootObjects.ToList())
                 Print(root, 0);
-            return text.ToString();
+            return text.Append('\n').ToString();
         }
 
         private static string Describe(GameObject o)

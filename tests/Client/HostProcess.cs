@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using Xunit;
 
 namespace Bang.Tests.Client
@@ -14,6 +16,9 @@ namespace Bang.Tests.Client
     public sealed class HostProcess : IDisposable
     {
         private readonly Process _process;
+        private readonly StringBuilder _output = new StringBuilder();
+        private readonly Thread _reader;
+        private int _screensTaken;
 
         public string SettingsFile { get; }
 
@@ -31,6 +36,15 @@ namespace Bang.Tests.Client
                 start.ArgumentList.Add(arg);
             start.Environment["BANG_PLAYER_PREFS"] = settingsFile;
             _process = Process.Start(start);
+            _reader = new Thread(() =>
+            {
+                var buffer = new char[4096];
+                int count;
+                while ((count = _process.StandardOutput.Read(buffer, 0, buffer.Length)) > 0)
+                    lock (_output)
+                        _output.Append(buffer, 0, count);
+            });
+            _reader.Start();
         }
 
         public static string NewSettingsFile() => Path.Combine(Path.GetTempPath(), "bang-" + Guid.NewGuid() + ".json");
@@ -67,14 +81,40 @@ namespace Bang.Tests.Client
         }
 
         /// <summary>
+        /// Does one action and returns the screen printed after it.
+        /// </summary>
+        public string Act(string action)
+        {
+            Send(action + "\n");
+            var deadline = DateTime.UtcNow.AddSeconds(30);
+            while (DateTime.UtcNow < deadline)
+            {
+                string[] screens;
+                lock (_output)
+                    screens = _output.ToString().Split("\n\n");
+                for (int i = _screensTaken; i < screens.Length - 1; i++)
+                {
+                    if (screens[i].StartsWith("> " + action + "\n"))
+                    {
+                        _screensTaken = i + 1;
+                        return screens[i];
+                    }
+                }
+                Thread.Sleep(20);
+            }
+            throw new TimeoutException($"no screen after '{action}'");
+        }
+
+        /// <summary>
         /// Ends the input and returns all that the client printed.
         /// </summary>
         public string Finish()
         {
             _process.StandardInput.Close();
-            string output = _process.StandardOutput.ReadToEnd();
             Assert.True(_process.WaitForExit(60000));
-            return output;
+            _reader.Join();
+            lock (_output)
+                return _output.ToString();
         }
 
         /// <summary>
