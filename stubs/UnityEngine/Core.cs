@@ -275,8 +275,8 @@ namespace UnityEngine.SceneManagement
         public static string ActiveScene { get; private set; }
 
         /// <summary>
-        /// Takes effect at the end of the frame: the current scene ends, but for what is kept,
-        /// and the named one is built.
+        /// Takes effect at the next frame: the current scene ends, but for what is kept, and the
+        /// named one is built.
         /// </summary>
         public static void LoadScene(string sceneName) => s_pending = sceneName;
 

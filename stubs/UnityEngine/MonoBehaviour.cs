@@ -200,8 +200,12 @@ namespace UnityEngine
                 root.RunAwakeIfActive();
         }
 
+        /// <summary>
+        /// A scene asked for in the last frame is loaded first, so its scripts start in this one.
+        /// </summary>
         public static void Frame()
         {
+            SceneManagement.SceneManager.LoadPendingScene();
             Input.BeginFrame();
             var behaviours = Roots.ToList().SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>(false)).ToList();
             foreach (var behaviour in behaviours)
@@ -209,7 +213,6 @@ namespace UnityEngine
             foreach (var behaviour in behaviours)
                 behaviour.Frame();
             Input.EndFrame();
-            SceneManagement.SceneManager.LoadPendingScene();
         }
     }
 }

@@ -57,6 +57,104 @@ namespace Bang.Tests.Client
         }
 
         [Fact]
+        public void ConnectingJoinsWithTheSavedNicknameOrShowsWhyNot()
+        {
+            int port = HostProcess.FreePort();
+            using var server = HostProcess.StartServer(port, 8);
+            using var first = Connect(port, "Ann");
+            Assert.Contains("[LobbiesList]", first.Act("doubleclick serverRecord"));
+            using var twin = Connect(port, "Ann");
+            twin.Act("doubleclick serverRecord");
+            Until(twin, s => Text(s, "connectionStateText") == "joiningTheServerFailedLocalized: NicknameTaken", 10);
+            Assert.Contains("[MainMenu]", twin.Act("click backButton"));
+        }
+
+        [Fact]
+        public void TheLobbiesListShowsPublicLobbiesAndJoinsOneOrSaysWhyNot()
+        {
+            int port = HostProcess.FreePort();
+            using var server = HostProcess.StartServer(port, 8);
+            using var host = Connect(port, "Host");
+            host.Act("doubleclick serverRecord");
+            CreateLobby(host, "Open", 5);
+            using var guest = Connect(port, "Guest");
+            string list = guest.Act("doubleclick serverRecord");
+            Assert.Equal(("Open", "1/5", "waitingLocalizedString"), (Text(list, "lobbyNameText"), Text(list, "lobbyOccupancyText"), Text(list, "lobbyStatusText")));
+
+            string refused = JoinById(guest, "nosuchid");
+            Assert.Equal("LobbyDoesNotExist", Text(refused, "errorText"));
+            Assert.DoesNotContain("errorText", guest.Act("click joiningLobbyFailedOverlay/okButton"));
+            Assert.Contains("lobbyNameText [\"Open\"]", guest.Act("click refreshButton"));
+            guest.Act("click lobby");
+            string lobby = guest.Act("click connectButton");
+            Assert.Equal(new[] { "Host", "Guest" }, Regex.Matches(lobby, "nicknameText \\[\"(\\w+)\"").Select(m => m.Groups[1].Value));
+
+            using var leaving = Connect(port, "Leaving");
+            leaving.Act("doubleclick serverRecord");
+            Assert.Contains("[MainMenu]", leaving.Act("click backButton"));
+        }
+
+        [Fact]
+        public void InTheLobbyPlayersReadyAndTheHostCopiesTheIdChangesSettingsAndLeaves()
+        {
+            int port = HostProcess.FreePort();
+            using var server = HostProcess.StartServer(port, 8);
+            using var host = Connect(port, "Host");
+            host.Act("doubleclick serverRecord");
+            string lobbyId = CreateLobby(host, "Full", 5);
+            Assert.Contains("lobbyIdCopiedToClipboardMessage", host.Act("click lobbyIdButton"));
+            var seats = Enumerable.Range(1, 3).Select(i => new Bang.Networking.ClientSide.BangTcpClient("127.0.0.1", port)).ToList();
+            foreach (var (seat, i) in seats.Select((c, i) => (c, i)))
+            {
+                seat.Connect();
+                seat.Send(new Bang.Networking.NetworkMessages.JoinServerNetworkMessage { Nickname = "Seat" + i });
+                seat.Send(new Bang.Networking.NetworkMessages.ViewLobbiesListNetworkMessage());
+                seat.Send(new Bang.Networking.NetworkMessages.JoinLobbyNetworkMessage { LobbyId = lobbyId });
+            }
+            using var guest = Connect(port, "Guest");
+            guest.Act("doubleclick serverRecord");
+            string joined = JoinById(guest, lobbyId);
+            Assert.Contains("readyButton [button]", joined);
+            Assert.DoesNotContain("startGameButton", joined);
+
+            guest.Act("click readyButton");
+            string ready = Until(host, s => s.Contains("nicknameText [\"Guest\"]\n      readyIcon [image green]"), 10);
+            Assert.Contains("startGameButton [button]", ready);
+            Assert.Equal(5, Regex.Matches(ready, "playerInLobby").Count);
+
+            Assert.Contains("lobbyCapacitySlider [slider 5]", host.Act("click lobbySettingsButton"));
+            host.Act("set lobbyCapacitySlider 4");
+            host.Act("click changeLobbySettingsForm/doneButton");
+            Until(guest, s => s.Contains("gotKickedPopup"), 10);
+            Assert.Contains("[LobbiesList]", guest.Act("click gotKickedPopup/okButton"));
+            Assert.Equal(4, Regex.Matches(Until(host, s => Regex.Matches(s, "playerInLobby").Count == 4, 10), "playerInLobby").Count);
+            Assert.Contains("[LobbiesList]", host.Act("click leaveLobbyButton"));
+        }
+
+        [Fact]
+        public void BotClientsPlayByThemselvesAndTheTurnsOfOneThatQuitsAreSkipped()
+        {
+            int port = HostProcess.FreePort();
+            using var server = HostProcess.StartServer(port, 8);
+            var bots = Enumerable.Range(1, 4).Select(i => Connect(port, "Bot" + i, "--bot")).ToList();
+            bots[0].Act("doubleclick serverRecord");
+            string lobbyId = CreateLobby(bots[0], "Bots");
+            foreach (var bot in bots.Skip(1))
+            {
+                bot.Act("doubleclick serverRecord");
+                JoinById(bot, lobbyId);
+            }
+            Until(bots[0], s => s.Contains("[GameField]"), 30);
+            bots[0].Act("click gameHistoryButton");
+            bots[3].Dispose();
+            Until(bots[0], s => s.Contains("Bot4 PlayerDisconnected"), 30);
+            int logs = Regex.Matches(Until(bots[0], s => s.Contains("Bot4 PlayerTurnSkipped"), 60), "logText").Count;
+            Until(bots[0], s => Regex.Matches(s, "logText").Count > logs + 2, 60);
+            foreach (var bot in bots.Take(3))
+                bot.Dispose();
+        }
+
+        [Fact]
         public void ATypedPlayerAndThreeBotsPlayAGameToItsEndAndGoBackToTheLobby()
         {
             int port = HostProcess.FreePort();

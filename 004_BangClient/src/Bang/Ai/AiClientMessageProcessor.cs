@@ -37,8 +37,9 @@ namespace Bang.Ai
             _lastGameFieldState = message.GameField;
             _bangAi.ReceiveCurrentGameField(_lastGameFieldState);
 
-            // The bot always receives the field, but only answers with a move on its own turn.
-            if (_lastGameFieldState.IsReceiverClientTurn())
+            // The bot always receives the field, but only answers with a move on its own turn,
+            // and, once the game is over, confirms it to go back to the lobby as every player does.
+            if (_lastGameFieldState.IsReceiverClientTurn() || IsGameOver(_lastGameFieldState))
             {
                 _bangAi.GetReactionToGameField(_lastGameFieldState).Execute(_commandExecutor);
             }
@@ -48,6 +49,13 @@ namespace Bang.Ai
         /// Send the bot that the last reaction was against the rules.
         /// </summary>
         /// <param name="message">The message to process.</param>
+        private static bool IsGameOver(GameField gameField)
+        {
+            return gameField.TurnPhase == TurnPhase.RenegadeVictory
+                   || gameField.TurnPhase == TurnPhase.OutlawsVictory
+                   || gameField.TurnPhase == TurnPhase.SheriffAndDeputiesVictory;
+        }
+
         public override sealed void Process(LastActionAgainstRulesNetworkMessage message)
         {
             base.Process(message);
