@@ -87,6 +87,7 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
+    using System.Collections.Generic;
     using UnityEngine.Events;
 
     public class Graphic : MonoBehaviour
@@ -115,41 +116,43 @@ namespace UnityEngine.UI
         public UnityEvent onClick { get; } = new UnityEvent();
     }
 
-    public class Toggle : Selectable
+    /// <summary>
+    /// A control holding a value; a change calls the listeners, as the engine's controls do.
+    /// </summary>
+    public class ValueSelectable<T> : Selectable
     {
-        private bool _isOn;
+        private T _value;
 
-        public UnityEvent<bool> onValueChanged { get; } = new UnityEvent<bool>();
+        public UnityEvent<T> onValueChanged { get; } = new UnityEvent<T>();
 
-        public bool isOn
+        protected T Value
         {
-            get => _isOn;
+            get => _value;
             set
             {
-                if (_isOn == value)
+                if (EqualityComparer<T>.Default.Equals(_value, value))
                     return;
-                _isOn = value;
+                _value = value;
                 onValueChanged.Invoke(value);
             }
         }
     }
 
-    public class Slider : Selectable
+    public class Toggle : ValueSelectable<bool>
     {
-        private float _value;
+        public bool isOn
+        {
+            get => Value;
+            set => Value = value;
+        }
+    }
 
-        public UnityEvent<float> onValueChanged { get; } = new UnityEvent<float>();
-
+    public class Slider : ValueSelectable<float>
+    {
         public float value
         {
-            get => _value;
-            set
-            {
-                if (_value == value)
-                    return;
-                _value = value;
-                onValueChanged.Invoke(value);
-            }
+            get => Value;
+            set => Value = value;
         }
     }
 
@@ -212,23 +215,14 @@ namespace TMPro
         }
     }
 
-    public class TMP_Dropdown : Selectable
+    public class TMP_Dropdown : ValueSelectable<int>
     {
-        private int _value;
-
         public List<string> options { get; } = new List<string>();
-        public UnityEvent<int> onValueChanged { get; } = new UnityEvent<int>();
 
         public int value
         {
-            get => _value;
-            set
-            {
-                if (_value == value)
-                    return;
-                _value = value;
-                onValueChanged.Invoke(value);
-            }
+            get => Value;
+            set => Value = value;
         }
 
         public void ClearOptions() => options.Clear();

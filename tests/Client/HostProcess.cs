@@ -20,11 +20,8 @@ namespace Bang.Tests.Client
         private readonly Thread _reader;
         private int _screensTaken;
 
-        public string SettingsFile { get; }
-
         private HostProcess(string settingsFile, params string[] args)
         {
-            SettingsFile = settingsFile;
             var start = new ProcessStartInfo("dotnet")
             {
                 RedirectStandardInput = true,
