@@ -195,10 +195,6 @@ namespace TMPro
         public void SetText(string value) => text = value;
     }
 
-    public class TextMeshProUGUI : TMP_Text
-    {
-    }
-
     public class TMP_InputField : Selectable
     {
         public string text { get; set; } = "";
