@@ -62,8 +62,10 @@ namespace WatsonTcp
                         received(this, new MemoryStream(payload));
                     }
                 }
-                catch (Exception e) when (e is IOException || e is ObjectDisposedException)
+                catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is OverflowException)
                 {
+                    // An OverflowException is a frame length that no array can hold: a peer that
+                    // does not speak this protocol.
                     logger?.Invoke(Severity.Debug, $"Connection {Guid} closed: {e.Message}");
                 }
                 if (Close())

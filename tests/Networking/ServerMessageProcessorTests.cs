@@ -38,10 +38,18 @@ namespace Bang.Tests.Networking
             var clients = Enumerable.Range(0, 4).Select(i => server.Join("p" + i)).ToList();
             var lobby = CreateLobby(clients[0], "game", 5);
             foreach (var client in clients.Skip(1))
-            {
                 JoinLobby(client, lobby.Id);
+            return (clients, StartNextGame(clients), lobby.Id);
+        }
+
+        /// <summary>
+        /// The four players of a lobby, the host first, ready; the host starts and each chooses
+        /// its first character; returns the field each received.
+        /// </summary>
+        private static List<GameField> StartNextGame(List<TestClient> clients)
+        {
+            foreach (var client in clients.Skip(1))
                 client.Tcp.Send(new ReadyInLobbyNetworkMessage { IsReady = true });
-            }
             clients[0].Expect<ViewLobbyNetworkMessage>(m => m.Lobby.Players.Count == 4 && m.Lobby.AllNonHostPlayersReady());
             clients[0].Tcp.Send(new StartCharacterChoiceNetworkMessage());
             foreach (var client in clients)
@@ -51,8 +59,7 @@ namespace Bang.Tests.Networking
                 Assert.NotEqual(RoleType.Unknown, offer.Role);
                 client.Tcp.Send(new ChooseCharacterNetworkMessage { ChosenCharacterIndex = 0 });
             }
-            var fields = clients.Select(c => c.Expect<CurrentGameFieldNetworkMessage>().GameField).ToList();
-            return (clients, fields, lobby.Id);
+            return clients.Select(c => c.Expect<CurrentGameFieldNetworkMessage>().GameField).ToList();
         }
 
         private static Game ServerGame(LoopbackServer server, string lobbyId)
@@ -135,21 +142,13 @@ namespace Bang.Tests.Networking
         public void InALobbyPlayersReadyTheHostKicksByCapacityAndLeavingPassesTheHost()
         {
             using var server = new LoopbackServer(10);
-            var clients = Enumerable.Range(0, 5).Select(i => server.Join("p" + i)).ToList();
-            var lobby = CreateLobby(clients[0], "lobby", 5);
+            var clients = Enumerable.Range(0, 6).Select(i => server.Join("p" + i)).ToList();
+            var lobby = CreateLobby(clients[0], "lobby", 6);
             foreach (var client in clients.Skip(1))
                 JoinLobby(client, lobby.Id);
 
             clients[1].Tcp.Send(new ReadyInLobbyNetworkMessage { IsReady = true });
             Assert.True(clients[0].Expect<ViewLobbyNetworkMessage>(m => m.Lobby.Players[1].IsReady).Lobby.Players[1].IsReady);
-
-            clients[0].Tcp.Send(new ChangeLobbySettingsNetworkMessage { Lobby = new Lobby { Id = lobby.Id, Name = "renamed", Capacity = 4, IsPublic = false } });
-            clients[4].Expect<KickedFromLobbyNetworkMessage>();
-            var changed = clients[0].Expect<ViewLobbyNetworkMessage>(m => m.Lobby.Name == "renamed").Lobby;
-            Assert.Equal(new[] { "p0", "p1", "p2", "p3" }, changed.Players.Select(p => p.Nickname));
-            Assert.False(changed.IsPublic);
-            clients[4].Tcp.Send(new ViewLobbiesListNetworkMessage());
-            Assert.Empty(clients[4].Expect<ViewLobbiesListNetworkMessage>().Lobbies);
 
             clients[0].Tcp.Send(new LeaveLobbyNetworkMessage());
             clients[0].Expect<ViewLobbiesListNetworkMessage>();
@@ -157,10 +156,23 @@ namespace Bang.Tests.Networking
             Assert.True(left.Players[0].IsHost);
             Assert.Equal("p1", left.Players[0].Nickname);
 
-            foreach (var client in clients.Skip(1).Take(3))
-                client.Tcp.Send(new LeaveLobbyNetworkMessage());
+            clients[1].Tcp.Send(new ChangeLobbySettingsNetworkMessage { Lobby = new Lobby { Id = lobby.Id, Name = "renamed", Capacity = 4, IsPublic = false } });
+            clients[5].Expect<KickedFromLobbyNetworkMessage>();
+            var changed = clients[1].Expect<ViewLobbyNetworkMessage>(m => m.Lobby.Name == "renamed").Lobby;
+            Assert.Equal(new[] { "p1", "p2", "p3", "p4" }, changed.Players.Select(p => p.Nickname));
+            Assert.False(changed.IsPublic);
+            clients[5].Tcp.Send(new ViewLobbiesListNetworkMessage());
+            Assert.Empty(clients[5].Expect<ViewLobbiesListNetworkMessage>().Lobbies);
+
+            // The kicked player is out of the lobby: his drop during its game frees his nickname.
+            StartNextGame(clients.Skip(1).Take(4).ToList());
+            clients[5].Tcp.Disconnect();
+            server.Join("p5");
+
+            var lone = CreateLobby(clients[0], "lone");
+            clients[0].Tcp.Send(new LeaveLobbyNetworkMessage());
             clients[0].Receive();
-            clients[0].Tcp.Send(new JoinLobbyNetworkMessage { LobbyId = lobby.Id });
+            clients[0].Tcp.Send(new JoinLobbyNetworkMessage { LobbyId = lone.Id });
             Assert.Equal(Status.LobbyDoesNotExist, clients[0].Expect<JoinLobbyNetworkMessage>().Status);
         }
 
@@ -192,6 +204,9 @@ namespace Bang.Tests.Networking
                 Assert.Equal((GameLogType.DrawFromDrawingDeck, current), (log.LogType, log.PlayerPosition));
             }
 
+            mover.Tcp.Send(new ChooseTargetNetworkMessage { TargetPosition = (current + 1) % 4 });
+            var answer = mover.Expect<NetworkMessage>(m => m is GameLogNetworkMessage || m is LastActionAgainstRulesNetworkMessage);
+            Assert.Equal(RulesCheckResult.CannotChooseTargetNow, Assert.IsType<LastActionAgainstRulesNetworkMessage>(answer).Reason);
             mover.Tcp.Send(new DrawFromDrawingDeckNetworkMessage());
             Assert.Equal(RulesCheckResult.CannotDrawNow, mover.Expect<LastActionAgainstRulesNetworkMessage>().Reason);
             mover.Tcp.Send(new GoBackToLobbyAfterGameOverNetworkMessage());
@@ -222,7 +237,7 @@ namespace Bang.Tests.Networking
         {
             using var server = new LoopbackServer(6);
             var stranger = server.Join("stranger");
-            var (clients, fields, _) = StartGame(server);
+            var (clients, fields, lobbyId) = StartGame(server);
             var host = server.Join("host");
             JoinLobby(stranger, CreateLobby(host, "other").Id);
 
@@ -240,24 +255,47 @@ namespace Bang.Tests.Networking
 
             // Once the turn comes round again, the periodic call skips it.
             for (int i = 1; i < 4; i++)
-            {
-                var mover = clients[(current + i) % 4];
-                mover.Clear();
-                mover.Tcp.Send(new DrawFromDrawingDeckNetworkMessage());
-                mover.Expect<CurrentGameFieldNetworkMessage>();
-                mover.Tcp.Send(new EndTurnNetworkMessage());
-                GameField moverField;
-                while ((moverField = mover.Expect<CurrentGameFieldNetworkMessage>().GameField).IsReceiverClientTurn())
-                {
-                    if (moverField.TurnPhase == TurnPhase.DiscardingCards)
-                        mover.Tcp.Send(new DiscardCardFromHandNetworkMessage { CardIndex = 0 });
-                    else
-                        mover.Tcp.Send(new EndTurnNetworkMessage());
-                }
-            }
+                PlayTurn(clients[(current + i) % 4]);
             watcher.Clear();
             server.Processor.SkipAfkPlayersTurns();
             Assert.Equal(GameLogType.PlayerTurnSkipped, watcher.Expect<GameLogNetworkMessage>().GameLog.LogType);
+
+            // A drop in the lobby's next game is skipped as well.
+            var game = ServerGame(server, lobbyId);
+            GameTestHelper.Kill(game, game.Field.Players.Single(p => p.Role == RoleType.Sheriff), game.Field.Players.First(p => p.Role == RoleType.Outlaw));
+            server.Processor.SkipAfkPlayersTurns();
+            var players = clients.Where((c, i) => i != current).ToList();
+            foreach (var client in players)
+            {
+                client.Tcp.Send(new GoBackToLobbyAfterGameOverNetworkMessage());
+                client.Expect<ViewLobbyNetworkMessage>();
+            }
+            players.Add(server.Join("p4"));
+            JoinLobby(players[3], lobbyId);
+            current = StartNextGame(players)[0].CurrentPlayerPosition;
+            players[(current + 1) % 4].Tcp.Disconnect();
+            PlayTurn(players[current]);
+            server.Processor.SkipAfkPlayersTurns();
+            players[current].Expect<GameLogNetworkMessage>(m => m.GameLog.LogType == GameLogType.PlayerTurnSkipped);
+        }
+
+        /// <summary>
+        /// The current player draws and ends its turn, discarding down when it must.
+        /// </summary>
+        private static void PlayTurn(TestClient mover)
+        {
+            mover.Clear();
+            mover.Tcp.Send(new DrawFromDrawingDeckNetworkMessage());
+            mover.Expect<CurrentGameFieldNetworkMessage>();
+            mover.Tcp.Send(new EndTurnNetworkMessage());
+            GameField moverField;
+            while ((moverField = mover.Expect<CurrentGameFieldNetworkMessage>().GameField).IsReceiverClientTurn())
+            {
+                if (moverField.TurnPhase == TurnPhase.DiscardingCards)
+                    mover.Tcp.Send(new DiscardCardFromHandNetworkMessage { CardIndex = 0 });
+                else
+                    mover.Tcp.Send(new EndTurnNetworkMessage());
+            }
         }
     }
 }

@@ -278,10 +278,11 @@ namespace Bang.Networking.ServerSide
                 string kickedPlayer = lastPlayer.Nickname;
                 if (TryGetClientGuid(kickedPlayer, out Guid kickedPlayerGuid))
                 {
-                    // The kicked client is told first, then removed from the list and set back to
-                    // Joined.
+                    // The kicked client is told first, then removed from the list and from the
+                    // lobby's map, and set back to Joined.
                     _communicationManager.SendToClient(kickedPlayerGuid, new KickedFromLobbyNetworkMessage());
                     lobby.Players.RemoveAt(lobby.Players.Count - 1);
+                    UnregisterPlayerLobbyId(kickedPlayer);
                     SetClientState(kickedPlayerGuid, ClientState.Joined);
                 }
             }
@@ -602,13 +603,13 @@ namespace Bang.Networking.ServerSide
             // player.
             int currPlayerPosition = lobby.Game.Field.CurrentPlayerPosition;
             RulesCheckResult result = lobby.Game.ChooseTargetChecked(message.TargetPosition);
-            // The field and the target log are sent whatever the check returns; only the
-            // rules-violation reply depends on the result.
+            // The field is sent whatever the check returns; the target log only for an accepted
+            // target, as every other move is logged.
             SendGameFieldToAllPlayers(lobby.Game);
             
             List<Player> players = lobby.Game.Field.Players;
             // A target log is only broadcast for a position inside 0..Players.Count-1.
-            if (0 <= message.TargetPosition && message.TargetPosition <= players.Count - 1)
+            if (result == RulesCheckResult.Ok && 0 <= message.TargetPosition && message.TargetPosition <= players.Count - 1)
             {
                 var log = new GameLog {LogType = GameLogType.ChooseTarget, TargetPosition = message.TargetPosition, PlayerPosition = currPlayerPosition};
                 Broadcast(lobby.Players, new GameLogNetworkMessage {GameLog = log});
@@ -788,7 +789,9 @@ namespace Bang.Networking.ServerSide
                 Game game = lobby.Game;
                 if (game.IsGameOver())
                 {
-                    // forget about this lobby, since the game won't be continued anyway
+                    // forget about this lobby, since the game won't be continued anyway; its next
+                    // game counts its own AFK players
+                    game.AfkPlayersCount = 0;
                     _lobbiesWithAfkPlayers.RemoveAt(i);
                     continue;
                 }
