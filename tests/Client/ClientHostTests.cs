@@ -110,12 +110,11 @@ wait 2
             Assert.Matches($"ServerName \\[\"Live\"\\]\n.*\n\\s*pingValueText \\[\"\\d+ ms\"\\]\n\\s*serverOccupancyText \\[\"0/5\"\\]", probed);
             Assert.Equal(3, Regex.Matches(probed, "serverOccupancyText \\[\"XXX\"\\]").Count);
 
-            string second = HostProcess.Run(settings, @"click playButton
-doubleclick serverRecord
-");
-            var names = Regex.Matches(ScreenAfter(second, "click playButton"), "ServerName \\[\"(\\w+)\"\\]").Select(m => m.Groups[1].Value);
+            using var second = HostProcess.StartClient(settings);
+            var names = Regex.Matches(second.Act("click playButton"), "ServerName \\[\"(\\w+)\"\\]").Select(m => m.Groups[1].Value);
             Assert.Equal(new[] { "Renamed", "NoPort", "Silent" }, names);
-            Assert.Contains("[LobbiesList]", ScreenAfter(second, "doubleclick serverRecord"));
+            second.Act("doubleclick serverRecord");
+            second.Until(s => s.Contains("[LobbiesList]"));
         }
 
         [Fact]

@@ -103,6 +103,19 @@ namespace Bang.Tests.Client
         }
 
         /// <summary>
+        /// Shows the screen until it passes the check: for a screen that only the server's answer
+        /// brings.
+        /// </summary>
+        public string Until(Func<string, bool> check, int seconds = 60)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(seconds);
+            string screen;
+            while (!check(screen = Act("show")))
+                Assert.True(DateTime.UtcNow < deadline, "gave up at:\n" + screen);
+            return screen;
+        }
+
+        /// <summary>
         /// Ends the input and returns all that the client printed.
         /// </summary>
         public string Finish()

@@ -30,28 +30,39 @@ namespace Bang.Tests.Client
             client.Act("click createLobbyButton");
             client.Act("type lobbyNameInputField " + name);
             client.Act("set lobbyCapacitySlider " + capacity);
-            string lobby = client.Act("click doneButton");
-            Assert.Contains("[Lobby]", lobby);
-            return Text(lobby, "lobbyIdText");
+            client.Act("click doneButton");
+            return Text(client.Until(s => s.Contains("[Lobby]")), "lobbyIdText");
         }
 
         private static string JoinById(HostProcess client, string lobbyId)
         {
             client.Act("click findLobbyButton");
             client.Act("type lobbyIdInputField " + lobbyId);
-            return client.Act("click doneButton");
+            client.Act("click doneButton");
+            return client.Until(s => s.Contains("[Lobby]") || s.Contains("errorText"));
         }
 
         /// <summary>
-        /// Shows the screen until it passes the check.
+        /// Double clicks the server in the list and waits for the lobbies list.
         /// </summary>
-        private static string Until(HostProcess client, Func<string, bool> check, int seconds = 60)
+        private static string EnterServer(HostProcess client)
         {
-            var deadline = DateTime.UtcNow.AddSeconds(seconds);
-            string screen;
-            while (!check(screen = client.Act("show")))
-                Assert.True(DateTime.UtcNow < deadline, "gave up at:\n" + screen);
-            return screen;
+            client.Act("doubleclick serverRecord");
+            return client.Until(s => s.Contains("[LobbiesList]"));
+        }
+
+        /// <summary>
+        /// Does a move and waits for the server's answer: a new game history, turn phase or turn,
+        /// or a rule-violation label, which is then clicked away.
+        /// </summary>
+        private static string Move(HostProcess human, string screen, string action)
+        {
+            string State(string s) => Text(s, "turnInfoText") + s.Contains("endTurnButton") + string.Concat(Regex.Matches(s, "logText.*").Select(m => m.Value));
+            human.Act(action);
+            string answer = human.Until(s => s.Contains("actionAgainstRulesLabel") || State(s) != State(screen));
+            if (answer.Contains("actionAgainstRulesLabel"))
+                human.Act("click actionAgainstRulesLabel");
+            return answer;
         }
 
         [Fact]
@@ -60,10 +71,10 @@ namespace Bang.Tests.Client
             int port = HostProcess.FreePort();
             using var server = HostProcess.StartServer(port, 8);
             using var first = Connect(port, "Ann");
-            Assert.Contains("[LobbiesList]", first.Act("doubleclick serverRecord"));
+            EnterServer(first);
             using var twin = Connect(port, "Ann");
             twin.Act("doubleclick serverRecord");
-            Until(twin, s => Text(s, "connectionStateText") == "joiningTheServerFailedLocalized: NicknameTaken", 10);
+            twin.Until(s => Text(s, "connectionStateText") == "joiningTheServerFailedLocalized: NicknameTaken");
             Assert.Contains("[MainMenu]", twin.Act("click backButton"));
         }
 
@@ -73,22 +84,24 @@ namespace Bang.Tests.Client
             int port = HostProcess.FreePort();
             using var server = HostProcess.StartServer(port, 8);
             using var host = Connect(port, "Host");
-            host.Act("doubleclick serverRecord");
+            EnterServer(host);
             CreateLobby(host, "Open", 5);
             using var guest = Connect(port, "Guest");
-            string list = guest.Act("doubleclick serverRecord");
+            string list = EnterServer(guest);
             Assert.Equal(("Open", "1/5", "waitingLocalizedString"), (Text(list, "lobbyNameText"), Text(list, "lobbyOccupancyText"), Text(list, "lobbyStatusText")));
 
             string refused = JoinById(guest, "nosuchid");
             Assert.Equal("LobbyDoesNotExist", Text(refused, "errorText"));
             Assert.DoesNotContain("errorText", guest.Act("click joiningLobbyFailedOverlay/okButton"));
-            Assert.Contains("lobbyNameText [\"Open\"]", guest.Act("click refreshButton"));
+            guest.Act("click refreshButton");
+            guest.Until(s => s.Contains("lobbyNameText [\"Open\"]"));
             guest.Act("click lobby");
-            string lobby = guest.Act("click connectButton");
+            guest.Act("click connectButton");
+            string lobby = guest.Until(s => s.Contains("[Lobby]"));
             Assert.Equal(new[] { "Host", "Guest" }, Regex.Matches(lobby, "nicknameText \\[\"(\\w+)\"").Select(m => m.Groups[1].Value));
 
             using var leaving = Connect(port, "Leaving");
-            leaving.Act("doubleclick serverRecord");
+            EnterServer(leaving);
             Assert.Contains("[MainMenu]", leaving.Act("click backButton"));
         }
 
@@ -98,7 +111,7 @@ namespace Bang.Tests.Client
             int port = HostProcess.FreePort();
             using var server = HostProcess.StartServer(port, 8);
             using var host = Connect(port, "Host");
-            host.Act("doubleclick serverRecord");
+            EnterServer(host);
             string lobbyId = CreateLobby(host, "Full", 5);
             Assert.Contains("lobbyIdCopiedToClipboardMessage", host.Act("click lobbyIdButton"));
             var seats = Enumerable.Range(1, 3).Select(i => new Bang.Networking.ClientSide.BangTcpClient("127.0.0.1", port)).ToList();
@@ -110,23 +123,25 @@ namespace Bang.Tests.Client
                 seat.Send(new Bang.Networking.NetworkMessages.JoinLobbyNetworkMessage { LobbyId = lobbyId });
             }
             using var guest = Connect(port, "Guest");
-            guest.Act("doubleclick serverRecord");
+            EnterServer(guest);
             string joined = JoinById(guest, lobbyId);
             Assert.Contains("readyButton [button]", joined);
             Assert.DoesNotContain("startGameButton", joined);
 
             guest.Act("click readyButton");
-            string ready = Until(host, s => s.Contains("nicknameText [\"Guest\"]\n      readyIcon [image green]"), 10);
+            string ready = host.Until(s => s.Contains("nicknameText [\"Guest\"]\n      readyIcon [image green]"));
             Assert.Contains("startGameButton [button]", ready);
             Assert.Equal(5, Regex.Matches(ready, "playerInLobby").Count);
 
             Assert.Contains("lobbyCapacitySlider [slider 5]", host.Act("click lobbySettingsButton"));
             host.Act("set lobbyCapacitySlider 4");
             host.Act("click changeLobbySettingsForm/doneButton");
-            Until(guest, s => s.Contains("gotKickedPopup"), 10);
-            Assert.Contains("[LobbiesList]", guest.Act("click gotKickedPopup/okButton"));
-            Assert.Equal(4, Regex.Matches(Until(host, s => Regex.Matches(s, "playerInLobby").Count == 4, 10), "playerInLobby").Count);
-            Assert.Contains("[LobbiesList]", host.Act("click leaveLobbyButton"));
+            guest.Until(s => s.Contains("gotKickedPopup"));
+            guest.Act("click gotKickedPopup/okButton");
+            guest.Until(s => s.Contains("[LobbiesList]"));
+            host.Until(s => Regex.Matches(s, "playerInLobby").Count == 4);
+            host.Act("click leaveLobbyButton");
+            host.Until(s => s.Contains("[LobbiesList]"));
         }
 
         [Fact]
@@ -135,19 +150,19 @@ namespace Bang.Tests.Client
             int port = HostProcess.FreePort();
             using var server = HostProcess.StartServer(port, 8);
             var bots = Enumerable.Range(1, 4).Select(i => Connect(port, "Bot" + i, "--bot")).ToList();
-            bots[0].Act("doubleclick serverRecord");
+            EnterServer(bots[0]);
             string lobbyId = CreateLobby(bots[0], "Bots");
             foreach (var bot in bots.Skip(1))
             {
-                bot.Act("doubleclick serverRecord");
+                EnterServer(bot);
                 JoinById(bot, lobbyId);
             }
-            Until(bots[0], s => s.Contains("[GameField]"), 30);
+            bots[0].Until(s => s.Contains("[GameField]"));
             bots[0].Act("click gameHistoryButton");
             bots[3].Dispose();
-            Until(bots[0], s => s.Contains("Bot4 PlayerDisconnected"), 30);
-            int logs = Regex.Matches(Until(bots[0], s => s.Contains("Bot4 PlayerTurnSkipped"), 60), "logText").Count;
-            Until(bots[0], s => Regex.Matches(s, "logText").Count > logs + 2, 60);
+            bots[0].Until(s => s.Contains("Bot4 PlayerDisconnected"));
+            int logs = Regex.Matches(bots[0].Until(s => s.Contains("Bot4 PlayerTurnSkipped")), "logText").Count;
+            bots[0].Until(s => Regex.Matches(s, "logText").Count > logs + 2);
             foreach (var bot in bots.Take(3))
                 bot.Dispose();
         }
@@ -158,27 +173,28 @@ namespace Bang.Tests.Client
             int port = HostProcess.FreePort();
             using var server = HostProcess.StartServer(port, 8);
             using var human = Connect(port, "Human");
-            Assert.Contains("[LobbiesList]", human.Act("doubleclick serverRecord"));
+            EnterServer(human);
             string lobbyId = CreateLobby(human, "Game");
             var bots = Enumerable.Range(1, 3).Select(i => Connect(port, "Bot" + i, "--bot")).ToList();
             foreach (var bot in bots)
             {
-                bot.Act("doubleclick serverRecord");
+                EnterServer(bot);
                 JoinById(bot, lobbyId);
             }
             // Until the typed player has played a card on a target, the game is played again.
             bool playedOnTarget = false;
             for (int game = 0; game < 4 && !playedOnTarget; game++)
             {
-                Until(human, s => Regex.Matches(s, "readyIcon \\[image green\\]").Count == 3);
-                string choice = human.Act("click startGameButton");
-                Assert.Contains("[CharacterChoice]", choice);
+                human.Until(s => Regex.Matches(s, "readyIcon \\[image green\\]").Count == 3);
+                human.Act("click startGameButton");
+                string choice = human.Until(s => s.Contains("[CharacterChoice]"));
                 Assert.Matches("roleImage \\[image (sheriff|vice|bandit|renegade)\\]", choice);
                 Assert.Equal(2, Regex.Matches(choice, "characterButton \\[clickable\\]").Count);
                 human.Act("click characterButton#2");
-                Assert.Matches("waitingForOthersText|\\[GameField\\]", human.Act("click confirmButton"));
+                human.Act("click confirmButton");
+                human.Until(s => Regex.IsMatch(s, "waitingForOthersText|\\[GameField\\]"));
 
-                string screen = Until(human, s => s.Contains("[GameField]"));
+                string screen = human.Until(s => s.Contains("[GameField]"));
                 Assert.Equal(3, Regex.Matches(screen, "opponentInfo \\[clickable\\]").Count);
                 Assert.Contains("audioVideoSettingsForm", human.Act("key Escape"));
                 Assert.DoesNotContain("audioVideoSettingsForm", human.Act("key Escape"));
@@ -189,7 +205,8 @@ namespace Bang.Tests.Client
                     screen = human.Act("show");
                 }
                 Assert.EndsWith("Victory", Text(screen, "turnInfoText"));
-                Assert.Contains("[Lobby]", human.Act("click gameOverOverlay/okButton"));
+                human.Act("click gameOverOverlay/okButton");
+                human.Until(s => s.Contains("[Lobby]"));
             }
             Assert.True(playedOnTarget);
         }
@@ -208,37 +225,39 @@ namespace Bang.Tests.Client
             {
                 case "Start":
                 case "DrawingForEffect":
-                    human.Act("click drawCardButton");
+                    Move(human, screen, "click drawCardButton");
                     return false;
                 case "PlayingCardsFromHand":
                     bool played = false;
-                    Assert.Contains("text [\"CannotDrawNow\"]", human.Act("click drawCardButton"));
+                    screen = Move(human, screen, "click drawCardButton");
+                    Assert.Contains("text [\"CannotDrawNow\"]", screen);
                     var hand = Regex.Matches(screen, "cardInHand\n\\s+cardImage \\[image (\\w+)\\]").Select(m => m.Groups[1].Value).ToList();
                     int card = hand.FindIndex(c => c == "bang" || c == "panic" || c == "catBalou" || c == "duel");
                     if (playOnTarget && card != -1)
                     {
-                        string choosing = human.Act($"drag cardInHand#{card + 1} CardDropArea");
-                        for (int o = 1; o <= 3 && Text(choosing, "turnInfoText") == "ChoosingTarget"; o++)
+                        screen = Move(human, screen, $"drag cardInHand#{card + 1} CardDropArea");
+                        for (int o = 1; o <= 3 && Text(screen, "turnInfoText") == "ChoosingTarget"; o++)
                         {
-                            choosing = human.Act($"click opponentInfo#{o}");
-                            played = Text(choosing, "turnInfoText") != "ChoosingTarget";
+                            screen = Move(human, screen, $"click opponentInfo#{o}");
+                            played = Text(screen, "turnInfoText") != "ChoosingTarget";
                         }
                     }
-                    human.Act("click endTurnButton");
+                    if (screen.Contains("endTurnButton [button]"))
+                        Move(human, screen, "click endTurnButton");
                     return played;
                 case "DiscardingCards":
-                    human.Act("drag cardInHand CardDropArea");
+                    Move(human, screen, "drag cardInHand CardDropArea");
                     return false;
                 case "ChoosingCard":
                     human.Act("click cardToChoose");
-                    human.Act("click doneButton");
+                    Move(human, screen, "click doneButton");
                     return false;
                 case "ChoosingAction":
                     human.Act("click actionToChoose");
-                    human.Act("click doneButton");
+                    Move(human, screen, "click doneButton");
                     return false;
                 default:
-                    human.Act("call GameFieldScreen.OnEndTurnButtonClick");
+                    Move(human, screen, "call GameFieldScreen.OnEndTurnButtonClick");
                     return false;
             }
         }
