@@ -231,7 +231,9 @@ namespace UnityEngine
 
         public Ping(string address)
         {
-            _reply = new System.Net.NetworkInformation.Ping().SendPingAsync(address, 1000);
+            // Run as a task, so that an address that the Ping refuses at once (an empty one) ends as
+            // no answer, as an unreachable one does.
+            _reply = System.Threading.Tasks.Task.Run(() => new System.Net.NetworkInformation.Ping().SendPingAsync(address, 1000));
         }
 
         public bool isDone => _reply.IsCompleted;

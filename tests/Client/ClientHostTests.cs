@@ -53,9 +53,14 @@ set resolutionDropdown 0
 click copyrightButton
 call LocaleSelector.SelectEnglishLocale
 click okButton
+click settingsButton
+show
+click okButton
 ");
             Assert.Contains("authenticatorInputField [input \"\"]", ScreenAfter(first, "click clearAuthenticatorButton"));
-            Assert.Matches("authenticatorInputField \\[input \"\\w{16}\"\\]", ScreenAfter(first, "click generateAuthenticatorButton"));
+            string generated = Regex.Match(ScreenAfter(first, "click generateAuthenticatorButton"), "authenticatorInputField \\[input \"(\\w{16})\"\\]").Groups[1].Value;
+            Assert.NotEmpty(generated);
+            Assert.Contains($"authenticatorInputField [input \"{generated}\"]", ScreenAfter(first, "show"));
             Assert.Contains("disclaimers", ScreenAfter(first, "click copyrightButton"));
             Assert.StartsWith("> click okButton\n[MainMenu]", ScreenAfter(first, "click okButton"));
 
@@ -68,6 +73,7 @@ show
             Assert.StartsWith("[MainMenu] locale en, volume -6.0206003 dB", second);
             string saved = ScreenAfter(second, "click settingsButton");
             Assert.Contains("nicknameInputField [input \"Alice\"]", saved);
+            Assert.Contains($"authenticatorInputField [input \"{generated}\"]", saved);
             Assert.Contains("volumeSlider [slider 0.5]", saved);
             Assert.Contains("fullScreenToggle [toggle off]", saved);
             Assert.Contains("resolutionDropdown [dropdown 0: 1280 x 720, 1920 x 1080]", saved);
@@ -94,6 +100,9 @@ click addServerDoneButton
 type serverNameField BadPort
 type serverSocketField 127.0.0.1:abc
 click addServerDoneButton
+doubleclick serverRecord#3
+click backButton
+click playButton
 type serverNameField Silent
 type serverSocketField 127.0.0.1:{silentPort}
 click addServerDoneButton
@@ -106,6 +115,7 @@ type serverNameField Renamed
 click editServerDoneButton
 wait 2
 ");
+            Assert.StartsWith("> click backButton\n[MainMenu]", ScreenAfter(first, "click backButton"));
             string probed = ScreenAfter(first, "wait 2");
             Assert.Matches($"ServerName \\[\"Live\"\\]\n.*\n\\s*pingValueText \\[\"\\d+ ms\"\\]\n\\s*serverOccupancyText \\[\"0/5\"\\]", probed);
             Assert.Equal(3, Regex.Matches(probed, "serverOccupancyText \\[\"XXX\"\\]").Count);

@@ -19,7 +19,7 @@ namespace Bang.Client.Scenes.Settings
             /// <summary>
             /// Read from PlayerPrefs only on first access, then served from s_nickname. The
             /// "Player" default is written back, so the key exists after the first read. The cached
-            /// value changes only in OnNicknameInputFieldEndEdit.
+            /// value changes in OnNicknameInputFieldEndEdit and SaveSettings.
             /// </summary>
             public static string Nickname
             {
@@ -74,13 +74,14 @@ namespace Bang.Client.Scenes.Settings
         }
 
         /// <summary>
-        /// Writes the field texts exactly as shown. The cached statics are updated only by the
-        /// end-edit handlers.
+        /// Writes the field texts exactly as shown, and the cached statics with them.
         /// </summary>
         public void SaveSettings()
         {
             string nickname = nicknameInputField.text;
             string authenticator = authenticatorInputField.text;
+            s_nickname = nickname;
+            s_authenticator = authenticator;
 
             PlayerPrefs.SetString(PlayerPrefsKeys.Nickname, nickname);
             PlayerPrefs.SetString(PlayerPrefsKeys.Authenticator, authenticator);

@@ -96,11 +96,12 @@ namespace Bang.Networking.ClientSide
         }
 
         /// <summary>
-        /// Connect must have completed first, since _tcpClient is still null before that.
+        /// Does nothing while there is no client: before Connect has built one, or after it
+        /// returned for a port that is not a number.
         /// </summary>
         public void Disconnect()
         {
-            if (_tcpClient!.Connected)
+            if (_tcpClient != null && _tcpClient.Connected)
             {
                 _tcpClient.Disconnect();
             }
