@@ -106,9 +106,9 @@ namespace Bang.Tests.Client
         /// Shows the screen until it passes the check: for a screen that only the server's answer
         /// brings.
         /// </summary>
-        public string Until(Func<string, bool> check, int seconds = 60)
+        public string Until(Func<string, bool> check)
         {
-            var deadline = DateTime.UtcNow.AddSeconds(seconds);
+            var deadline = DateTime.UtcNow.AddSeconds(60);
             string screen;
             while (!check(screen = Act("show")))
                 Assert.True(DateTime.UtcNow < deadline, "gave up at:\n" + screen);
