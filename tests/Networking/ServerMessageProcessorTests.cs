@@ -44,22 +44,35 @@ namespace Bang.Tests.Networking
 
         /// <summary>
         /// The four players of a lobby, the host first, ready; the host starts and each chooses
-        /// its first character; returns the field each received.
+        /// its first character, but the dropper drops once the others have chosen; returns the
+        /// field each other player received.
         /// </summary>
-        private static List<GameField> StartNextGame(List<TestClient> clients)
+        private static List<GameField> StartNextGame(List<TestClient> clients, TestClient dropper = null)
         {
             foreach (var client in clients.Skip(1))
                 client.Tcp.Send(new ReadyInLobbyNetworkMessage { IsReady = true });
             clients[0].Expect<ViewLobbyNetworkMessage>(m => m.Lobby.Players.Count == 4 && m.Lobby.AllNonHostPlayersReady());
             clients[0].Tcp.Send(new StartCharacterChoiceNetworkMessage());
+            var choosers = clients.Where(c => c != dropper).ToList();
             foreach (var client in clients)
             {
                 var offer = client.Expect<ChooseCharacterNetworkMessage>();
                 Assert.Equal(2, offer.CharactersToChoose.Count);
                 Assert.NotEqual(RoleType.Unknown, offer.Role);
-                client.Tcp.Send(new ChooseCharacterNetworkMessage { ChosenCharacterIndex = 0 });
             }
-            return clients.Select(c => c.Expect<CurrentGameFieldNetworkMessage>().GameField).ToList();
+            foreach (var client in choosers)
+                client.Tcp.Send(new ChooseCharacterNetworkMessage { ChosenCharacterIndex = 0 });
+            if (dropper != null)
+            {
+                // Each occupancy answer comes after its sender's choice was handled.
+                foreach (var client in choosers)
+                {
+                    client.Tcp.Send(new ServerOccupancyNetworkMessage());
+                    client.Expect<ServerOccupancyNetworkMessage>();
+                }
+                dropper.Tcp.Disconnect();
+            }
+            return choosers.Select(c => c.Expect<CurrentGameFieldNetworkMessage>().GameField).ToList();
         }
 
         private static Game ServerGame(LoopbackServer server, string lobbyId)
@@ -167,6 +180,12 @@ namespace Bang.Tests.Networking
             // The kicked player is out of the lobby: his drop during its game frees his nickname.
             StartNextGame(clients.Skip(1).Take(4).ToList());
             clients[5].Tcp.Disconnect();
+            int joined;
+            do
+            {
+                clients[1].Tcp.Send(new ServerOccupancyNetworkMessage());
+                joined = clients[1].Expect<ServerOccupancyNetworkMessage>().PlayersCount;
+            } while (joined == 6);
             server.Join("p5");
 
             var lone = CreateLobby(clients[0], "lone");
@@ -272,11 +291,13 @@ namespace Bang.Tests.Networking
             }
             players.Add(server.Join("p4"));
             JoinLobby(players[3], lobbyId);
-            current = StartNextGame(players)[0].CurrentPlayerPosition;
-            players[(current + 1) % 4].Tcp.Disconnect();
-            PlayTurn(players[current]);
+            // The last player to choose drops instead: his seat is given its character, and the
+            // game starts for the others.
+            current = StartNextGame(players, players[3])[0].CurrentPlayerPosition;
+            for (int seat = current; seat < 3; seat++)
+                PlayTurn(players[seat]);
             server.Processor.SkipAfkPlayersTurns();
-            players[current].Expect<GameLogNetworkMessage>(m => m.GameLog.LogType == GameLogType.PlayerTurnSkipped);
+            players[0].Expect<GameLogNetworkMessage>(m => m.GameLog.LogType == GameLogType.PlayerTurnSkipped);
         }
 
         /// <summary>

@@ -110,6 +110,12 @@ namespace Bang.Networking.ServerSide
 
         public void Process(JoinServerNetworkMessage message)
         {
+            // A client that has joined already keeps its nickname.
+            if (TryGetClientInfo(message.SenderGuid, out _))
+            {
+                return;
+            }
+
             string senderNickname = message.Nickname;
             // Defaults to failure, so only the final branch marks the reply as successful.
             message.Success = false;
