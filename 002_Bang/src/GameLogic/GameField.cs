@@ -56,6 +56,7 @@ namespace Bang.GameLogic
             ReceiverClientPlayerPosition = other.ReceiverClientPlayerPosition;
             CurrentPlayerPosition = other.CurrentPlayerPosition;
             TurnPhase = other.TurnPhase;
+            CardsToChooseArePrivate = other.CardsToChooseArePrivate;
             CardsToChoose = new List<Card>();
             for (int i = 0; i < other.CardsToChoose.Count; i++)
             {

@@ -55,9 +55,7 @@ namespace Bang.GameLogic.GameFlowControllers
             if (!(_game.Field.CurrentPlayer.CardsInHand[cardIndex] is Cards.BeerCard beer))
                 return RulesCheckResult.CanOnlyUseBeerForRecoveringLethalDamage;
 
-            beer.PlayFromHandChecked(_game.Field.CurrentPlayer);
-            
-            return RulesCheckResult.Ok;
+            return beer.PlayFromHandChecked(_game.Field.CurrentPlayer);
         }
 
         public RulesCheckResult EndTurnChecked()
