@@ -114,6 +114,12 @@ click editServerButton
 type serverNameField Renamed
 click editServerDoneButton
 wait 2
+click serverRecord#2
+click editServerButton
+click addServerButton
+type serverNameField Added
+type serverSocketField 127.0.0.1
+click addServerDoneButton
 ");
             Assert.StartsWith("> click backButton\n[MainMenu]", ScreenAfter(first, "click backButton"));
             string probed = ScreenAfter(first, "wait 2");
@@ -122,7 +128,7 @@ wait 2
 
             using var second = HostProcess.StartClient(settings);
             var names = Regex.Matches(second.Act("click playButton"), "ServerName \\[\"(\\w+)\"\\]").Select(m => m.Groups[1].Value);
-            Assert.Equal(new[] { "Renamed", "NoPort", "Silent" }, names);
+            Assert.Equal(new[] { "Renamed", "NoPort", "Added", "Silent" }, names);
             second.Act("doubleclick serverRecord");
             second.Until(s => s.Contains("[LobbiesList]"));
         }

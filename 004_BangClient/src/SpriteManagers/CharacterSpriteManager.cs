@@ -81,7 +81,12 @@ namespace Bang.Client.SpriteManagers
 
         private void OnDestroy()
         {
-            Singleton = null;
+            // Only the registered instance clears Singleton, so a destroyed duplicate leaves the
+            // live reference in place.
+            if (Singleton == this)
+            {
+                Singleton = null;
+            }
         }
     }
 }

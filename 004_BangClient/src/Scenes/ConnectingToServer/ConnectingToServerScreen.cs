@@ -52,7 +52,12 @@ namespace Bang.Client.Scenes.ConnectingToServer
 
         private void OnDestroy()
         {
-            Singleton = null;
+            // Only the registered instance clears Singleton, so a destroyed duplicate leaves the
+            // live reference in place.
+            if (Singleton == this)
+            {
+                Singleton = null;
+            }
         }
 
         private void Awake()

@@ -50,6 +50,9 @@ namespace Bang.Client.Scenes.GameField
             ViewedCard = card;
             Sprite cardSprite = CardSpriteManager.Singleton.GetSprite(card.CardType);
             cardImage.sprite = cardSprite;
+            // A hidden card shown before left both images transparent.
+            cardImage.color = Color.white;
+            suitImage.color = Color.white;
 
             // Bang cards show only the card image, with no value, suit or name cover.
             if (card.CardType == CardType.Bang)
@@ -75,6 +78,9 @@ namespace Bang.Client.Scenes.GameField
             };
             suitImage.sprite = suitSprite;
             valueText.text = valueString;
+            // A Bang or hidden card shown before turned these off.
+            suitImage.gameObject.SetActive(true);
+            localizedCardNameCover.gameObject.SetActive(true);
         }
     }
 }

@@ -119,8 +119,12 @@ namespace Bang.Client.Scenes.GameField
 
         private void OnDestroy()
         {
-            // Released if -scene- (Scene) is released.
-            Singleton = null;
+            // Released if -scene- (Scene) is released. Only the registered instance clears it, so
+            // a destroyed duplicate leaves the live reference in place.
+            if (Singleton == this)
+            {
+                Singleton = null;
+            }
         }
 
         private void Start()

@@ -69,6 +69,18 @@ namespace Bang.Client.Scenes.LobbiesList
             s_lastSelectedPrefab = this;
         }
 
+        /// <summary>
+        /// The selection goes with its row, so a reloaded list starts with none.
+        /// </summary>
+        private void OnDestroy()
+        {
+            if (s_lastSelectedPrefab == this)
+            {
+                s_lastSelectedPrefab = null;
+                LastSelectedLobby = null;
+            }
+        }
+
         private void OnDoubleClick()
         {
             JoinLobbyNetworkMessage message = new JoinLobbyNetworkMessage()

@@ -146,8 +146,21 @@ namespace Bang.Client.Scenes.ServerList
                 _serverListScreen._serverRecordsManager.AddServer(newServerRecord);
             }
 
+            /// <summary>
+            /// Brings back the list and the add form's done button, which an unfinished edit
+            /// replaced.
+            /// </summary>
+            private void ShowAddServerForm()
+            {
+                _serverListScreen.serverList.SetActive(true);
+                _serverListScreen.addOrEditServerRecordForm.SetActive(true);
+                _serverListScreen.addServerDoneButton.SetActive(true);
+                _serverListScreen.editServerDoneButton.SetActive(false);
+            }
+
             public void Setup()
             {
+                ShowAddServerForm();
                 RestartAddServerInputForm();
             }
         }
@@ -329,10 +342,16 @@ namespace Bang.Client.Scenes.ServerList
 
         /// <summary>
         /// Records are saved in dictionary order without ids, so ids are handed out again on the
-        /// next load.
+        /// next load. A destroyed duplicate, which loaded no records, leaves the singleton and the
+        /// saved list alone.
         /// </summary>
         private void OnDestroy()
         {
+            if (Singleton != this)
+            {
+                return;
+            }
+
             Singleton = null;
             PlayerPrefs.SetString(
                 PlayerPrefsKeys.ServerListJson,

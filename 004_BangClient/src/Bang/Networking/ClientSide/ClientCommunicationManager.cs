@@ -36,6 +36,8 @@ namespace Bang.Networking.ClientSide
             }
 
             var ip = server.Ip;
+            // The client of an earlier connection is released before it is replaced.
+            Shutdown();
             Task.Run(() =>
             {
                 _tcpClient = new BangTcpClient(ip, port);
