@@ -87,7 +87,7 @@ namespace Bang.Ai
                 Player player = orderedPlayers[i];
                 var role = inferredRoles[i];
 
-                Opponents[i] = new OpponentFeature(player, gf, attacksTracker, role);
+                Opponents[i] = new OpponentFeature(player, gf, attacksTracker, role, myPlayer);
             }
         }
 
@@ -316,13 +316,13 @@ namespace Bang.Ai
     /// </summary>
     public struct OpponentFeature
     {
-        public OpponentFeature(Player o, GameField gf, BangTargetedAttacksTracker attacksTracker, RoleType role)
+        public OpponentFeature(Player o, GameField gf, BangTargetedAttacksTracker attacksTracker, RoleType role, Player observer)
         {
             // Role is the guess passed in by the caller, not o.Role.
             Role = role;
-            // The attacker comes first and the target second. This counts o's attacks on
-            // gf.CurrentPlayer.
-            AttacksOnPlayer = attacksTracker.GetTargetedOffenseSum(o, gf.CurrentPlayer);
+            // The attacker comes first and the target second. This counts o's attacks on the
+            // observing player, whose turn it need not be.
+            AttacksOnPlayer = attacksTracker.GetTargetedOffenseSum(o, observer);
             // The sheriff is looked up by actual role, because that role is open to every player.
             Player sheriff = gf.Players.Find(p => p.Role == RoleType.Sheriff);
             AttacksOnSheriff = attacksTracker.GetTargetedOffenseSum(o, sheriff);

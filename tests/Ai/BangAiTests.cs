@@ -61,7 +61,15 @@ namespace Bang.Tests.Ai
         public void FeatureRowsGiveColumnsTextAndNumbersOfTheSameLengthAndOrder()
         {
             var field = GameTestHelper.StartGame(7, 8).Field;
-            var feature = new GameFieldMlFeature(field, 2, new BangTargetedAttacksTracker(field));
+            // Seat 3 shoots seat 2 and plays on: the row of seat 2 counts the attack on it.
+            var tracker = new BangTargetedAttacksTracker();
+            foreach (var (seat, phase) in new[] { (3, TurnPhase.PlayingCardsFromHand), (2, TurnPhase.ReactingToCard), (3, TurnPhase.PlayingCardsFromHand) })
+            {
+                field.CurrentPlayerPosition = seat;
+                field.TurnPhase = phase;
+                tracker.OnNewGameFieldReceived(field);
+            }
+            var feature = new GameFieldMlFeature(field, 2, tracker);
             var columns = GameFieldMlFeature.Columns().Split(',');
             var text = feature.ToString().Split(',');
             var numbers = feature.ToFloats();
@@ -70,6 +78,7 @@ namespace Bang.Tests.Ai
             Assert.Equal(text, numbers.Select(n => n.ToString()));
             Assert.Equal(field.Players[2].CurrentHealth, numbers[Array.IndexOf(columns, "CurrentHealth")]);
             Assert.Equal(field.Players[3].CardsInHand.Count, numbers[Array.IndexOf(columns, "Opponent1CardsInHandCount")]);
+            Assert.Equal(1, numbers[Array.IndexOf(columns, "Opponent1AttacksOnPlayer")]);
 
             var command = new PlayCardFromHandCommand(0).ToAiCommandMlFeature(field);
             Assert.Equal(CommandMlFeature.Columns().Split(',').Length, command.ToString().Split(',').Length);
