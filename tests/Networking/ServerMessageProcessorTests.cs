@@ -180,9 +180,12 @@ namespace Bang.Tests.Networking
             // The kicked player is out of the lobby: his drop during its game frees his nickname.
             StartNextGame(clients.Skip(1).Take(4).ToList());
             clients[5].Tcp.Disconnect();
+            // His nickname joins again only once the server counts the drop.
+            var deadline = System.DateTime.UtcNow.AddSeconds(10);
             int joined;
             do
             {
+                Assert.True(System.DateTime.UtcNow < deadline, "the drop was not handled");
                 clients[1].Tcp.Send(new ServerOccupancyNetworkMessage());
                 joined = clients[1].Expect<ServerOccupancyNetworkMessage>().PlayersCount;
             } while (joined == 6);

@@ -78,7 +78,7 @@ namespace Bang.Client.Scenes.GameField
             };
             suitImage.sprite = suitSprite;
             valueText.text = valueString;
-            // A Bang or hidden card shown before turned these off.
+            // A Bang card shown before turned these off, a hidden one the name cover.
             suitImage.gameObject.SetActive(true);
             localizedCardNameCover.gameObject.SetActive(true);
         }
