@@ -137,10 +137,10 @@ namespace Bang.GameLogic
         /// </summary>
         public List<CharacterType> GetPlayersCharacterTypesToChoose(string nickname)
         {
-            var moreCharacters = _playersCharactersToChoose[nickname];
+            var charactersToChoose = _playersCharactersToChoose[nickname];
             var types = new List<CharacterType>();
-            for (int i = 0; i < moreCharacters.Count; i++)
-                types.Add(moreCharacters[i].CharacterType);
+            for (int i = 0; i < charactersToChoose.Count; i++)
+                types.Add(charactersToChoose[i].CharacterType);
             return types;
         }
         /// <summary>
@@ -151,15 +151,15 @@ namespace Bang.GameLogic
         {
             if (GamePhase != GamePhase.CharacterChoice) return;
 
-            if (!_playersCharactersToChoose.TryGetValue(senderNickname, out var moreCharacters)) return;
-            if (chosenCharacterIndex < 0 || moreCharacters.Count <= chosenCharacterIndex) return;
+            if (!_playersCharactersToChoose.TryGetValue(senderNickname, out var charactersToChoose)) return;
+            if (chosenCharacterIndex < 0 || charactersToChoose.Count <= chosenCharacterIndex) return;
 
             var playerIndex = Field.Players.FindIndex(p => p.Nickname == senderNickname);
             
             if (playerIndex == -1)
                 return;
 
-            var chosenCharacter = moreCharacters[chosenCharacterIndex];
+            var chosenCharacter = charactersToChoose[chosenCharacterIndex];
             var player = Field.Players[playerIndex];
 
             chosenCharacter.SetOwner(player);

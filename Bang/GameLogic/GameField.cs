@@ -157,8 +157,7 @@ namespace Bang.GameLogic
 
         public void RemoveFromControl(IGameFlowController controller)
         {
-            var removedController = _prevControllers.Pop();
-            SpecialGameFlowController = removedController;
+            SpecialGameFlowController = _prevControllers.Pop();
         }
 
         public int Distance(Player from, Player to)
@@ -260,7 +259,7 @@ namespace Bang.GameLogic
 
         private void DeserializeLastPlayedCard(BinaryReader reader)
         {
-            LastPlayedCard = Cards.CardParser.Singleton.Parse(reader, this);
+            LastPlayedCard = CardParser.Singleton.Parse(reader, this);
         }
 
         private void SerializeReceivingClientPlayerPosition(BinaryWriter writer)
@@ -299,10 +298,10 @@ namespace Bang.GameLogic
             writer.Write(CardsToChoose.Count);
             if (CardsToChooseArePrivate && !IsReceiverClientTurn())
             {
-                var bsCard = new BacksideCard();
+                var backsideCard = new BacksideCard();
                 for (int i = 0; i < CardsToChoose.Count; i++)
                 {
-                    bsCard.Serialize(writer);
+                    backsideCard.Serialize(writer);
                 }
             }
             else

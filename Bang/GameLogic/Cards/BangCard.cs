@@ -124,14 +124,14 @@ namespace Bang.GameLogic.Cards
         RulesCheckResult IGameFlowController.PlayCardFromHandChecked(int cardIndex)
         {
             var player = GameField.CurrentPlayer;
-            var missingCard = player.CardsInHand[cardIndex];
+            var missedCard = player.CardsInHand[cardIndex];
 
             // The card leaves the hand only if it accepts this shot as something it can react to.
-            if (!missingCard.TryPlayAsReactionTo(this))
+            if (!missedCard.TryPlayAsReactionTo(this))
                 return RulesCheckResult.CannotMissWithThisCard;
 
             player.RemoveCardInHandAndNotify(cardIndex);
-            GameField.AddToDiscardDeck(missingCard);
+            GameField.AddToDiscardDeck(missedCard);
 
             return RulesCheckResult.Ok;
         }

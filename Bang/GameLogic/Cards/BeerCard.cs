@@ -48,7 +48,7 @@ namespace Bang.GameLogic.Cards
             if (alivePlayersCount < MIN_ALIVE_PLAYERS_NEEDED_FOR_EFFECT)
                 return;
 
-            player.RestoreHealth(1);
+            player.RestoreHealth(HEAL_AMOUNT);
         }
     }
 }

@@ -73,13 +73,12 @@ namespace Bang.GameLogic.Cards
         }
 
         /// <summary>
-        /// Explodes only on a spade whose CardValue, cast to byte, lies in 2..9 inclusive. A spade
-        /// at 9 explodes, a spade at 10 does not, and a heart never does.
+        /// Explodes only on a spade from Two to Nine inclusive. A spade at Nine explodes, a spade
+        /// at Ten does not, and a heart never does.
         /// </summary>
         public bool WillCardCauseThisToExplode(Card other)
         {
-            byte value = (byte) other.Value;
-            return other.Suit == CardSuit.Spades && 2 <= value && value <= 9;
+            return other.Suit == CardSuit.Spades && CardValue.Two <= other.Value && other.Value <= CardValue.Nine;
         }
 
         private void Explode()

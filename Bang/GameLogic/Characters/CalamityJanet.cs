@@ -57,7 +57,7 @@ namespace Bang.GameLogic.Characters
             // Usable when holding a Bang or Missed and either playing cards in the standard flow
             // with a Bang still allowed this turn and a valid target, or reacting to a controller
             // that needs a Bang or a Missed effect.
-            return OwnerHasBangOrMissingCard() &&
+            return OwnerHasBangOrMissedCard() &&
                    ((GameField.StandardGameFlowActive() && GameField.TurnPhase == TurnPhase.PlayingCardsFromHand &&
                     GameField.CurrentPlayer.TemporaryTurnState.CanPlayBang && atLeastOneValidMove) ||
                     (GameField.TurnPhase == TurnPhase.ReactingToCard && GameField.SpecialGameFlowController is IRequirePlayingBangCard or IRequireMissedEffectCard));
@@ -75,7 +75,7 @@ namespace Bang.GameLogic.Characters
         }
 
         // This method does not perform any actual changes to game state.
-        private bool OwnerHasBangOrMissingCard()
+        private bool OwnerHasBangOrMissedCard()
         {
             return Owner.CardsInHand.FindIndex(c => c is BangCard || c is MissedCard) != -1;
         }
@@ -146,7 +146,7 @@ namespace Bang.GameLogic.Characters
 
             // Temporary Bang used only for its target rules and effect; it is never put in a deck.
             // The real Missed card is the one discarded.
-            var card = new BangCard(CardSuit.Clubs, 0, GameField);
+            var card = new BangCard(CardSuit.Clubs, CardValue.None, GameField);
             List<Player> targets = new List<Player>() {GameField.Players[position]};
 
             RulesCheckResult result = card.CheckRulesBeforePlayingFromHand(Owner, targets);
@@ -173,7 +173,7 @@ namespace Bang.GameLogic.Characters
             if (position < 0 || position >= GameField.Players.Count)
                 return false;
 
-            var card = new BangCard(CardSuit.Clubs, 0, GameField);
+            var card = new BangCard(CardSuit.Clubs, CardValue.None, GameField);
             List<Player> targets = new List<Player>() {GameField.Players[position]};
 
             return card.CheckRulesBeforePlayingFromHand(Owner, targets) == RulesCheckResult.Ok;

@@ -1,4 +1,5 @@
 using System.IO;
+using Bang.GameLogic.Cards;
 using Bang.GameLogic.GameFlowControllers;
 using Bang.GameLogic.GameFlowControllers.Parser;
 
@@ -17,9 +18,9 @@ namespace Bang.GameLogic.Characters
         /// Holds a single saved turn context; a second save overwrites the first.
         /// </summary>
         TurnPhase _originalTurnPhase;
-        Characters.Character _originalCharacterAbilityInEffect;
-        Cards.Card _originalCardInEffect;
-        Cards.Card _originalCardDrawnForEffect;
+        Character _originalCharacterAbilityInEffect;
+        Card _originalCardInEffect;
+        Card _originalCardDrawnForEffect;
 
         protected Player Owner { get; private set; }
         
