@@ -7,7 +7,6 @@ using Bang.Networking.ClientSide;
 using Bang.Networking.Common;
 using Bang.Networking.NetworkMessages;
 using Cards = Bang.GameLogic.Cards;
-using JoinServerNetworkMessage = Bang.Networking.NetworkMessages.JoinServerNetworkMessage;
 
 namespace Bang.Networking.ServerSide
 {
@@ -333,12 +332,12 @@ namespace Bang.Networking.ServerSide
                 if (TryGetClientGuid(player.Nickname, out Guid clientGuid))
                 {
                     SetClientState(clientGuid, ClientState.ChoosingCharacter);
-                    var character = new ChooseCharacterNetworkMessage
+                    var chooseCharacterMessage = new ChooseCharacterNetworkMessage
                     {
                         Role = player.Role,
                         CharactersToChoose = lobby.Game.GetPlayersCharacterTypesToChoose(player.Nickname)
                     };
-                    _communicationManager.SendToClient(clientGuid, character);
+                    _communicationManager.SendToClient(clientGuid, chooseCharacterMessage);
                 }
             }
         }
