@@ -57,10 +57,10 @@ namespace Bang.Ai
 
             LastPlayedCard = gf.LastPlayedCard.CardType;
             TurnPhase = gf.TurnPhase;
-            // Idle marks "nothing pending", so this field always holds a real enum value.
+            // None marks "nothing pending", so this field always holds a real enum value.
             // IsCardEffectResolving relies on that.
             CardInEffect = gf.CardInEffect == null ? CardType.None : gf.CardInEffect.CardType;
-            // Idle plays the same role here for abilities. IsCharacterAbilityResolving relies on
+            // None plays the same role here for abilities. IsCharacterAbilityResolving relies on
             // it.
             CharacterAbilityInEffect = gf.CharacterAbilityInEffect == null
                 ? CharacterType.None
@@ -155,7 +155,7 @@ namespace Bang.Ai
         }
 
         /// <summary>
-        /// True while an ability is still being resolved. Relies on the Idle value set in the
+        /// True while an ability is still being resolved. Relies on the None value set in the
         /// constructor.
         /// </summary>
         public bool IsCharacterAbilityResolving()
@@ -164,7 +164,7 @@ namespace Bang.Ai
         }
 
         /// <summary>
-        /// True while a card effect is still pending. Relies on the Idle value set in the
+        /// True while a card effect is still pending. Relies on the None value set in the
         /// constructor.
         /// </summary>
         public bool IsCardEffectResolving()
@@ -316,27 +316,27 @@ namespace Bang.Ai
     /// </summary>
     public struct OpponentFeature
     {
-        public OpponentFeature(Player o, GameField gf, BangTargetedAttacksTracker attacksTracker, RoleType role, Player observer)
+        public OpponentFeature(Player opponent, GameField gf, BangTargetedAttacksTracker attacksTracker, RoleType role, Player observer)
         {
-            // Role is the guess passed in by the caller, not o.Role.
+            // Role is the guess passed in by the caller, not opponent.Role.
             Role = role;
-            // The attacker comes first and the target second. This counts o's attacks on the
-            // observing player, whose turn it need not be.
-            AttacksOnPlayer = attacksTracker.GetTargetedOffenseSum(o, observer);
+            // The attacker comes first and the target second. This counts the opponent's attacks on
+            // the observing player, whose turn it need not be.
+            AttacksOnPlayer = attacksTracker.GetTargetedOffenseSum(opponent, observer);
             // The sheriff is looked up by actual role, because that role is open to every player.
             Player sheriff = gf.Players.Find(p => p.Role == RoleType.Sheriff);
-            AttacksOnSheriff = attacksTracker.GetTargetedOffenseSum(o, sheriff);
+            AttacksOnSheriff = attacksTracker.GetTargetedOffenseSum(opponent, sheriff);
             
-            CharacterType = o.Character.CharacterType;
-            HasBarrelInFront = o.CardsInFront.Find(c => c.CardType == CardType.Barile) != null;
-            HasVolcanicInFront = o.CardsInFront.Find(c => c.CardType == CardType.Volcanic) != null;
-            HasDynamiteInFront = o.CardsInFront.Find(c => c.CardType == CardType.Dinamite) != null;
-            HasJailInFront = o.CardsInFront.Find(c => c.CardType == CardType.Prigione) != null;
-            CurrentHealth = o.CurrentHealth;
-            CardsInHandCount = o.CardsInHand.Count;
-            WeaponRange = o.WeaponRange;
-            DistanceOffsetFromPlayers = o.DistanceOffsetFromPlayers;
-            DistanceOffsetToPlayers = o.DistanceOffsetToPlayers;
+            CharacterType = opponent.Character.CharacterType;
+            HasBarrelInFront = opponent.CardsInFront.Find(c => c.CardType == CardType.Barile) != null;
+            HasVolcanicInFront = opponent.CardsInFront.Find(c => c.CardType == CardType.Volcanic) != null;
+            HasDynamiteInFront = opponent.CardsInFront.Find(c => c.CardType == CardType.Dinamite) != null;
+            HasJailInFront = opponent.CardsInFront.Find(c => c.CardType == CardType.Prigione) != null;
+            CurrentHealth = opponent.CurrentHealth;
+            CardsInHandCount = opponent.CardsInHand.Count;
+            WeaponRange = opponent.WeaponRange;
+            DistanceOffsetFromPlayers = opponent.DistanceOffsetFromPlayers;
+            DistanceOffsetToPlayers = opponent.DistanceOffsetToPlayers;
         }
 
         public RoleType Role;

@@ -107,9 +107,7 @@ namespace Bang.Ai
                 }
             }
 
-            List<RoleType> result = gfWithAssignedRoles.Players.Select(p => p.Role).ToList();
-            
-            return result;
+            return gfWithAssignedRoles.Players.Select(p => p.Role).ToList();
         }
     }
 }

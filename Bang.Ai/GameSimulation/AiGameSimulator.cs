@@ -50,7 +50,7 @@ namespace Bang.Ai.GameSimulation
 
             bool checkResult = this.Game.TryStartCharacterChoice(
                 this._aisNicknames,
-                RandomStringGenerator.Generate(8));
+                RandomStringGenerator.Generate(Limits.LobbyIdLength));
             if (!checkResult)
             {
                 throw new ApplicationException("A character choice phase should have successfully started, but it didn't");
@@ -176,7 +176,7 @@ namespace Bang.Ai.GameSimulation
             var lobby = new Lobby
                         {
                             Name = "Fake lobby",
-                            Id = RandomStringGenerator.Generate(8),
+                            Id = RandomStringGenerator.Generate(Limits.LobbyIdLength),
                             Capacity = ais.Count
                         };
 
