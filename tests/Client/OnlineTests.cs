@@ -38,7 +38,8 @@ namespace Bang.Tests.Client
             client.Act("click findLobbyButton");
             client.Act("type lobbyIdInputField " + lobbyId);
             client.Act("click doneButton");
-            return client.Until(s => s.Contains("[Lobby]") || s.Contains("errorText"));
+            // A bot that fills a lobby of ready bots may be in the game before its lobby is shown.
+            return client.Until(s => s.Contains("[Lobby]") || s.Contains("errorText") || s.Contains("[GameField]"));
         }
 
         /// <summary>
