@@ -45,10 +45,6 @@ namespace Bang.Ai
             }
         }
 
-        /// <summary>
-        /// Send the bot that the last reaction was against the rules.
-        /// </summary>
-        /// <param name="message">The message to process.</param>
         private static bool IsGameOver(GameField gameField)
         {
             return gameField.TurnPhase == TurnPhase.RenegadeVictory
@@ -56,6 +52,10 @@ namespace Bang.Ai
                    || gameField.TurnPhase == TurnPhase.SheriffAndDeputiesVictory;
         }
 
+        /// <summary>
+        /// Send the bot that the last reaction was against the rules.
+        /// </summary>
+        /// <param name="message">The message to process.</param>
         public override sealed void Process(LastActionAgainstRulesNetworkMessage message)
         {
             base.Process(message);
@@ -94,7 +94,7 @@ namespace Bang.Ai
             // Get the nickname and the corresponding player info.
             string myNickname = GameSettingsForm.GameSettings.Nickname;
             // Matches this bot to its lobby entry by nickname; if none matches, nothing is sent.
-            var myPlayerInfoIndex = message.Lobby.Players.FindIndex(p => p.Nickname.ToString() == myNickname);
+            var myPlayerInfoIndex = message.Lobby.Players.FindIndex(p => p.Nickname == myNickname);
             if (myPlayerInfoIndex == -1)
             {
                 return;

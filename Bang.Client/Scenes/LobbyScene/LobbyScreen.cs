@@ -67,7 +67,7 @@ namespace Bang.Client.Scenes.LobbyScene
         {
             // The local player is found by comparing nicknames with the saved settings, so this
             // assumes nicknames are unique within a lobby.
-            int i = LobbyToView.Players.FindIndex((player) => player.Nickname.ToString() == GameSettingsForm.GameSettings.Nickname);
+            int i = LobbyToView.Players.FindIndex((player) => player.Nickname == GameSettingsForm.GameSettings.Nickname);
             if (i == -1)
             {
                 Debug.LogError("LobbyScreen.OnReadyButtonClick(): Could not find player " + GameSettingsForm.GameSettings.Nickname + ".");
@@ -118,7 +118,7 @@ namespace Bang.Client.Scenes.LobbyScene
 
         private void ViewLobby(Lobby lobby)
         {
-            ViewLobbyId(lobby.Id.ToString());
+            ViewLobbyId(lobby.Id);
             ViewPlayerIcons(lobby.Players);
             ViewButtons();
         }
@@ -143,7 +143,7 @@ namespace Bang.Client.Scenes.LobbyScene
 
         private void ViewButtons()
         {
-            int i = LobbyToView.Players.FindIndex((player) => player.Nickname.ToString() == GameSettingsForm.GameSettings.Nickname);
+            int i = LobbyToView.Players.FindIndex((player) => player.Nickname == GameSettingsForm.GameSettings.Nickname);
             if (i == -1)
             {
                 Debug.LogError("LobbyScreen.ViewButtons(): Could not find player " + GameSettingsForm.GameSettings.Nickname + ".");

@@ -117,9 +117,9 @@ namespace Bang.Client.Scenes.ServerList
         {
             private ServerListScreen _serverListScreen;
 
-            public AddServerInputFormManager(ServerListScreen playscreen)
+            public AddServerInputFormManager(ServerListScreen serverListScreen)
             {
-                _serverListScreen = playscreen;
+                _serverListScreen = serverListScreen;
             }
 
             /// <summary>
